@@ -1,0 +1,6 @@
+using UnityEngine;
+#pragma warning disable 1591
+
+public class DownForce : MonoBehaviour
+{
+}

@@ -1,0 +1,20 @@
+/*
+ * Stores a readme asset holding an icon, a title, a flag and sections that pair a heading and text
+ * with a link.
+ */
+using UnityEngine;
+
+public class Readme : ScriptableObject
+{
+    public Texture2D icon;
+    public string title;
+    public Section[] sections;
+
+    public bool loadedLayout;
+
+    [System.Serializable]
+    public class Section
+    {
+        public string heading, text, linkText, url;
+    }
+}
