@@ -2,15 +2,6 @@ using System.Collections;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-[System.Serializable]
-public class TalkStep
-{
-    public string msgId;
-    public float autoNextTime;
-    public GameObject activateObject;
-    public int iconType;
-}
-
 public class EndingManager : SingletonMonoBehaviour<EndingManager>
 {
     [Header("Status")]
@@ -61,7 +52,7 @@ public class EndingManager : SingletonMonoBehaviour<EndingManager>
 
     IEnumerator EndingRoutine()
     {
-        if (PlatformManager.instance.platformType == PlatformType.Steam)
+        if (PlatformManager.instance.platformType == PlatformManager.PlatformType.Steam)
         {
             SingletonMonoBehaviour<SteamPlatform>.Instance.UnlockAchievement("CompleteMission16");
         }
