@@ -14,6 +14,7 @@ public static class Program
         Engine.Echo = true;
         Engine.Reset("Title");
         TitleScene.Build();
+        Console.WriteLine("Title scene loaded (Steam build).");
         Engine.RunUntilQuit(60f, true);
         Console.WriteLine(Application.hasQuit ? "The game quit." : "The game did not quit within a minute.");
         return Engine.Errors.GetEnumerator().MoveNext() ? 1 : 0;
