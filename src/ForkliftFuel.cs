@@ -39,7 +39,7 @@ public class ForkliftFuel : MonoBehaviour
 
     public void RefillFuel(ObscuredFloat speedMlp)
     {
-        fuelRemain = Mathf.Clamp(fuelRemain - Time.deltaTime * speedMlp, 0.0f, tankCapacity);
+        fuelRemain = Mathf.Clamp(fuelRemain + Time.deltaTime * speedMlp, 0.0f, tankCapacity);
     }
 
     public void Save()
