@@ -23,6 +23,7 @@ public class ForkControl : MonoBehaviour
     private void Start()
     {
         lastPosY = forkJoint.targetPosition.y;
+        audioSource.clip = forkMoveSound;
     }
 
     private void Update()

@@ -55,7 +55,7 @@ public class ForkliftTests : GameTest
         GameObject fork = Obj("Fork", p);
         Add<Rigidbody>(fork);
         joint = Add<ConfigurableJoint>(fork, new { connectedBody = rb });
-        forkSrc = Add<AudioSource>(fork, new { clip = forkMove });
+        forkSrc = Add<AudioSource>(fork);
         Add<ForkControl>(p, new { forkJoint = joint, minPosLimit = -1.5f, maxPosLimit = 0f, forkMoveSound = forkMove, forkStopSound = forkStop, audioSource = forkSrc });
         Add<CheckGrounding>(p);
         Add<ForkliftJump>(p, new { jumpSound = jumpC, groundingSound = landC });
