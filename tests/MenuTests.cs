@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Cinemachine;
+using CodeStage.AntiCheat.Storage;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Host;
+
+public class MenuTests : GameTest
+{
+    readonly string prefs = Path.GetTempFileName(), was = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
+
+    // The prefs are kept in a file, so a second start reads what the first saved.
+    public MenuTests() { File.Delete(prefs); Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs); }
+
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", was);
+        File.Delete(prefs);
+        base.Dispose();
+    }
+
+    static TitleScene Title(SystemLanguage language = SystemLanguage.English)
+    {
+        Application.systemLanguage = language;
+        TitleScene s = TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
+        foreach (string scene in new[] { "FactoryInside", "WindCity" })
+            Engine.SceneBuilders[scene] = () => Add<PostProcessVolume>(Obj("PostProcess")).tag = "PostProcess";
+        Frames(2);
+        return s;
+    }
+
+    /// <summary>Quits (the prefs are written) and starts the game again at the title.</summary>
+    static TitleScene Restart(SystemLanguage language = SystemLanguage.English)
+    {
+        Application.Quit();
+        Assert.Empty(Engine.Errors);
+        Engine.Reset("Title");
+        return Title(language);
+    }
+
+    static float Mixer(TitleScene s, string name) { s.mixer.GetFloat(name, out float v); return v; }
+    static float Brightness() { GameObject.FindGameObjectWithTag("PostProcess").GetComponent<PostProcessVolume>().profile.TryGetSettings(out AutoExposure ae); return ae.minLuminance.value; }
+
+    [Fact]
+    public void J2_NewGamePlaysThePrologueInTheLanguageThenFactoryInside()
+    {
+        TitleScene s = Title(SystemLanguage.Japanese);
+        Press("Jump");
+        s.menu.StartBeginning();
+        Seconds(1.1f);
+        Assert.Equal(1f, s.fadeGroup.alpha);
+        Assert.False(s.menuRoot.activeSelf);
+        Assert.True(s.prologueRoot.activeSelf);
+        Seconds(2f);
+        Assert.Equal(0f, s.fadeGroup.alpha);
+
+        var texts = new List<string>();
+        CanvasGroup group = s.prologueCanvas.GetComponent<CanvasGroup>();
+        while (SceneManager.GetActiveScene().name == "Title" && Time.time < 90f)
+        {
+            if (group.alpha == 1f && !texts.Contains(s.prologueText.text)) texts.Add(s.prologueText.text);
+            Seconds(1f);
+        }
+        Assert.Equal(new[] { "プロローグ0", "プロローグ1", "プロローグ2", "プロローグ3", "プロローグ4" }, texts);
+        Assert.Equal("FactoryInside", SceneManager.GetActiveScene().name);
+        Seconds(1.1f);
+        Assert.Equal(0f, s.fadeGroup.alpha);
+        Assert.False(s.loadingCanvas.activeSelf);
+    }
+
+    static void AddSaveManagers()
+    {
+        Add<MissionManager>(Obj("MissionManager"), new
+        {
+            canvasRoot = Obj("MissionCanvas"), failedDialog = Obj("Failed"), menuDialog = Obj("Menu"), restartDialog = Obj("Restart"),
+            missionCompleteCanvas = Obj("Complete"),
+        });
+        Add<ArchiveCollection>(Obj("ArchiveCollection"), new
+        {
+            getCanvasRoot = Obj("GetNote"), listCanvasRoot = Obj("List"), archiveListObjects = new[] { Obj("Note0"), Obj("Note1") },
+            developerNoteTextData = Asset<DeveloperNoteTextData>(new { items = new DeveloperNoteTextData.Item[2] }),
+        });
+    }
+
+    [Fact]
+    public void J3_NewGameOverASaveWipesItOnYesAndPlaysThePrologue()
+    {
+        string[] save = { "Mission001_Cleared", "Mission016_isPlaying", "FoundArchiveNum_1", "PlayerStartPos_", "PlayerStartAngle_",
+            "PlayerStartScene_", "PowerUpJump", "PowerUpTank", "WindcityFirstTime", "FinalMissionOpenFirstTime", "IsClearTrueEnd_" };
+        foreach (string key in save) ObscuredPrefs.SetBool(key, true);
+        TitleScene s = Title();
+        AddSaveManagers();
+        Press("Jump");
+
+        s.menu.StartBeginning();
+        Assert.True(s.confirmDialog.activeSelf);
+        Assert.False(s.menuList.activeSelf);
+        s.menu.DeleteConfirmDialog(true);
+        Assert.False(s.confirmDialog.activeSelf);
+        Assert.DoesNotContain(save, PlayerPrefs.HasKey);
+        Seconds(1.1f);
+        Assert.True(s.prologueRoot.activeSelf);
+    }
+
+    [Fact]
+    public void J4_ContinueLoadsTheSavedScene()
+    {
+        ObscuredPrefs.SetString("PlayerStartScene_", "WindCity");
+        TitleScene s = Title();
+        Press("Jump");
+        s.menu.Continue();
+        Assert.False(s.menuList.activeSelf);
+        Assert.True(s.loadingCanvas.activeSelf);
+        Frames(2);
+        Assert.Equal("WindCity", SceneManager.GetActiveScene().name);
+        Assert.False(s.loadingCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void J5_CreditsShowAndCloseOnAKey()
+    {
+        TitleScene s = Title();
+        Press("Jump");
+        s.menu.OpenCredits();
+        Frames(2);
+        Assert.True(s.credits.activeSelf);
+        Assert.False(s.menuList.activeSelf);
+        PressKey(KeyCode.Space);
+        Assert.False(s.credits.activeSelf);
+        Assert.True(s.menuList.activeSelf);
+    }
+
+    [Fact]
+    public void J6_QuitQuitsTheApplication()
+    {
+        Title();
+        Press("Jump");
+        Object.FindObjectOfType<QuitButton>().Quit();
+        Assert.True(Application.hasQuit);
+    }
+
+    [Fact]
+    public void J7_TheLanguageFollowsTheSystemThenTheToggleAndIsSaved()
+    {
+        TitleScene s = Title(SystemLanguage.Japanese);
+        GameObject sign = Obj("Sign");
+        Text text = Add<Text>(sign);
+        Add<TextLocalize>(sign, new { updateEveryFrame = true, text, english = "EXIT", japanese = "出口" });
+        Material en = new Material("Sign_en"), ja = new Material("Sign_ja");
+        MeshRenderer renderer = Add<MeshRenderer>(sign);
+        Add<MaterialLocalize>(sign, new { jaMat = ja, enMat = en, targetRenderer = renderer });
+        Press("Jump");
+        Frames(1);
+        Assert.Equal(new[] { "日本語", "はじめから", "出口" }, new[] { s.languageLabel.text, s.startLabel.text, text.text });
+        Assert.Same(ja, renderer.sharedMaterial);
+
+        Object.FindObjectOfType<ToggleLanguageButton>().Toggle();
+        Frames(1);
+        Assert.Equal(new[] { "ENGLISH", "EXIT" }, new[] { s.languageLabel.text, text.text });
+        Assert.Same(en, renderer.sharedMaterial);
+        SettingManager.Instance.SaveAndExit();
+
+        s = Restart(SystemLanguage.Japanese);
+        Press("Jump");
+        Frames(1);
+        Assert.Equal(new[] { "ENGLISH", "NEW GAME" }, new[] { s.languageLabel.text, s.startLabel.text });
+    }
+
+    [Fact]
+    public void J8_SettingsApplySaveCloseAndComeBackAtTheNextStart()
+    {
+        GameScene g = GameScene.Load();
+        TitleScene s = g.title;
+        Frames(2);
+        CinemachineFreeLook cam = Object.FindObjectOfType<CinemachineFreeLook>();
+        Assert.Equal(-3.2f, Brightness());
+        Assert.True(cam.m_YAxis.m_InvertInput);
+        Press("Pause");
+        Add<OpenSettingButton>(Obj("SettingButton", g.pauseCanvas)).Open();
+        Assert.False(g.pauseCanvas.activeSelf);
+        Assert.True(s.settingCanvas.activeSelf);
+
+        SettingManager m = SettingManager.Instance;
+        s.music.value = 1f; m.ApplyMusicVolume();
+        s.se.value = 0f; m.ApplySeVolume();
+        s.quality.value = 5f; m.ApplyQuality();
+        s.brightness.value = 1f; m.ApplyBrightness();
+        s.sensitivity.value = 2f; s.invertHorizontal.isOn = true; m.ApplyViewControl();
+        Assert.Equal(new[] { 7f, -70f, -1f }, new[] { Mixer(s, "Music"), Mixer(s, "SE"), Brightness() });
+        Assert.Equal(5, QualitySettings.GetQualityLevel());
+        Assert.True(cam.m_XAxis.m_InvertInput);
+        Assert.Equal(460f, cam.m_XAxis.m_MaxSpeed);
+
+        m.SaveAndExit();
+        Assert.False(s.settingCanvas.activeSelf);
+        Assert.True(g.pauseCanvas.activeSelf);
+
+        s = Restart();
+        Assert.Equal(new[] { 1f, 0f, 5f, 1f, 2f }, new[] { s.music.value, s.se.value, s.quality.value, s.brightness.value, s.sensitivity.value });
+        Assert.True(s.invertHorizontal.isOn);
+        Assert.Equal(new[] { 7f, -70f, -1f }, new[] { Mixer(s, "Music"), Mixer(s, "SE"), Brightness() });
+        Assert.Equal(5, QualitySettings.GetQualityLevel());
+    }
+
+    [Fact]
+    public void J9_HelpHidesThePauseCanvasAndAKeyClosesItAfterASecond()
+    {
+        GameScene g = GameScene.Load();
+        Frames(2);
+        Press("Pause");
+        Add<OpenHelpButton>(Obj("HelpButton", g.pauseCanvas)).Selected();
+        Assert.True(g.title.helpCanvas.activeSelf);
+        Assert.False(g.pauseCanvas.activeSelf);
+        Seconds(1f);
+        PressKey(KeyCode.Space);
+        Assert.False(g.title.helpCanvas.activeSelf);
+        Assert.True(g.pauseCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void ContinueWithNoSaveStartsANewGame()
+    {
+        TitleScene s = Title();
+        s.menu.Continue();
+        Seconds(1.1f);
+        Assert.True(s.prologueRoot.activeSelf);
+        Assert.False(s.confirmDialog.activeSelf);
+    }
+
+    [Fact]
+    public void TheConfirmDialogsNoKeepsTheSaveAndBringsTheMenuBack()
+    {
+        ObscuredPrefs.SetString("PlayerStartScene_", "WindCity");
+        TitleScene s = Title();
+        Press("Jump");
+        s.menu.StartBeginning();
+        s.menu.DeleteConfirmDialog(false);
+        Assert.False(s.confirmDialog.activeSelf);
+        Assert.True(s.menuList.activeSelf);
+        Assert.Equal("Cancel", s.seSource.played[^1].name);
+        Assert.True(PlayerPrefs.HasKey("PlayerStartScene_"));
+    }
+
+    [Fact]
+    public void TheFirstRunTakesTheDefaultSettingsAndTheMenuListComesBack()
+    {
+        TitleScene s = Title();
+        Press("Jump");
+        Frames(1);
+        Assert.Equal("ENGLISH", s.languageLabel.text);
+        Assert.Equal(new[] { 0f, 0f, -3.2f }, new[] { Mixer(s, "Music"), Mixer(s, "SE"), Brightness() });
+        Assert.Equal(new[] { 2f, 1f }, new[] { s.quality.value, s.sensitivity.value });
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.False(s.invertHorizontal.isOn);
+        Assert.True(s.invertVertical.isOn);
+
+        OpenSettingButton open = Object.FindObjectOfType<OpenSettingButton>();
+        s.menu.SetActiveMenuList(false);
+        open.Open();
+        Assert.True(s.settingCanvas.activeSelf);
+        SettingManager.Instance.SaveAndExit();
+        Assert.False(s.settingCanvas.activeSelf);
+        Assert.True(s.menuList.activeSelf);
+    }
+
+    [Fact]
+    public void HelpIgnoresKeysInItsFirstSecond()
+    {
+        TitleScene s = Title();
+        Press("Jump");
+        Object.FindObjectOfType<OpenHelpButton>().Selected();
+        Seconds(0.9f);
+        PressKey(KeyCode.Space);
+        Assert.True(s.helpCanvas.activeSelf);
+        Seconds(0.1f);
+        PressKey(KeyCode.Space);
+        Assert.False(s.helpCanvas.activeSelf);
+    }
+}
