@@ -132,6 +132,18 @@ public class TitleScene
             invertVerticalToggle = s.invertVertical, audioMixer = s.mixer, dontDestroyOnLoad = true,
         });
 
+        // The save that a new game over a save deletes counts the missions and notes of these two.
+        Add<MissionManager>(Obj("MissionManager"), new
+        {
+            canvasRoot = Obj("MissionCanvas"), failedDialog = Obj("Failed"), menuDialog = Obj("Menu"), restartDialog = Obj("Restart"),
+            missionCompleteCanvas = Obj("Complete"),
+        });
+        Add<ArchiveCollection>(Obj("ArchiveCollection"), new
+        {
+            getCanvasRoot = Obj("GetNote"), listCanvasRoot = Obj("List"), archiveListObjects = new[] { Obj("Note0"), Obj("Note1") },
+            developerNoteTextData = Asset<DeveloperNoteTextData>(new { items = new DeveloperNoteTextData.Item[2] }),
+        });
+
         GameObject help = Obj("HelpManager");
         s.helpCanvas = Obj("HelpCanvas", help);
         Add<HelpManager>(help, new { canvasRoot = s.helpCanvas, dontDestroyOnLoad = true });

@@ -74,20 +74,6 @@ public class MenuTests : GameTest
         Assert.False(s.loadingCanvas.activeSelf);
     }
 
-    static void AddSaveManagers()
-    {
-        Add<MissionManager>(Obj("MissionManager"), new
-        {
-            canvasRoot = Obj("MissionCanvas"), failedDialog = Obj("Failed"), menuDialog = Obj("Menu"), restartDialog = Obj("Restart"),
-            missionCompleteCanvas = Obj("Complete"),
-        });
-        Add<ArchiveCollection>(Obj("ArchiveCollection"), new
-        {
-            getCanvasRoot = Obj("GetNote"), listCanvasRoot = Obj("List"), archiveListObjects = new[] { Obj("Note0"), Obj("Note1") },
-            developerNoteTextData = Asset<DeveloperNoteTextData>(new { items = new DeveloperNoteTextData.Item[2] }),
-        });
-    }
-
     [Fact]
     public void J3_NewGameOverASaveWipesItOnYesAndPlaysThePrologue()
     {
@@ -95,7 +81,6 @@ public class MenuTests : GameTest
             "PlayerStartScene_", "PowerUpJump", "PowerUpTank", "WindcityFirstTime", "FinalMissionOpenFirstTime", "IsClearTrueEnd_" };
         foreach (string key in save) ObscuredPrefs.SetBool(key, true);
         TitleScene s = Title();
-        AddSaveManagers();
         Press("Jump");
 
         s.menu.StartBeginning();
