@@ -153,4 +153,166 @@ public class MissionTests : GameTest
         count.SetActive(true);
         Assert.Equal("1 / 16", countText.text);
     }
+    [Fact]
+    public void J24_TheLoadOffItsPalletFailsTheMissionAndRetryOrQuitFollow()
+    {
+        Load();
+        M m = Mission(1);
+        Frames(3);
+        Vector3 palletStart = m.pallet.transform.position;
+        Enter(m);
+        Seconds(1.1f);
+        m.item.GetComponentInChildren<DeliveryItemChecker>().SendMessage("OnTriggerExit", m.loadCol);
+        Seconds(0.5f);
+        Assert.InRange((float)m.item.exitTimeRemain, 0.4f, 0.6f);
+        Assert.False(s.failedDialog.activeInHierarchy);
+        Seconds(0.8f);
+        Assert.True(s.failedDialog.activeInHierarchy);
+        Assert.False(Saved(1, "isPlaying"));
+        Assert.True(Cursor.visible);
+        MissionManager.Instance.CloseFailedMenu();
+        Seconds(1f);
+        Assert.False(s.failedDialog.activeInHierarchy);
+
+        s.player.transform.position = new Vector3(3f, 0f, 3f);
+        MissionManager.Instance.RetryCurrentMission();
+        Seconds(1.1f);
+        Assert.Equal(m.start.position, s.player.transform.position);
+        Assert.True(Saved(1, "isPlaying"));
+        Assert.Equal(1f, (float)m.item.exitTimeRemain);
+
+        m.pallet.transform.position = new Vector3(0f, 0f, 50f);
+        MissionManager.Instance.QuitCurrentMission();
+        Assert.Equal(palletStart, m.pallet.transform.position);
+        Assert.True(m.pallet.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(m.goal.activeSelf);
+        Assert.False(Saved(1, "isPlaying"));
+        Assert.Null(MissionManager.Instance.currentMissionCtrl);
+    }
+
+    [Fact]
+    public void J25_TheMissionMenusSetTimeAndCursorAndAbortQuitsTheMission()
+    {
+        Load();
+        M m = Mission(1);
+        Frames(3);
+        MissionManager mm = MissionManager.Instance;
+        mm.ShowRestartMenu(m.c);
+        Assert.True(s.restartDialog.activeInHierarchy);
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        mm.CloseRestartMenu();
+        Assert.False(s.restartDialog.activeInHierarchy);
+        Assert.Null(mm.currentMissionCtrl);
+        Assert.False(Cursor.visible);
+
+        Enter(m);
+        Seconds(1.1f);
+        mm.ShowMissionMenu();
+        Assert.True(s.menuDialog.activeInHierarchy);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(Cursor.visible);
+        mm.CloseMissionMenu();
+        Assert.False(s.missionCanvas.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+        mm.ShowMissionMenu();
+        mm.AbortMission();
+        Frames();
+        Assert.False(Saved(1, "isPlaying"));
+        Assert.False(m.goal.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(s.missionCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void J26_SavedMissionsResumeOrShowAtTheirGoalAndUnlockTheNext()
+    {
+        ObscuredPrefs.SetBool("Mission001_isPlaying", true);
+        ObscuredPrefs.SetBool("Mission002_Cleared", true);
+        Load();
+        M playing = Mission(1), cleared = Mission(2), locked = Mission(3, need: 2);
+        Frames(4);
+        Assert.Equal(playing.start.position, s.player.transform.position);
+        Assert.Equal(cleared.goal.transform.position, cleared.pallet.transform.position);
+        Assert.False(cleared.cursor.activeSelf);
+        Assert.False(cleared.goal.activeSelf);
+        Assert.True(locked.cursor.activeSelf);
+        Seconds(1.1f);
+        Assert.Same(playing.c, MissionManager.Instance.currentMissionCtrl);
+        Assert.True(playing.goal.activeSelf);
+        Assert.False(GeneralGameManager.IsControlEnable());
+
+        MissionManager.Instance.AbortMission();
+        Enter(locked);
+        Assert.True(Saved(3, "isPlaying"));
+    }
+    [Fact]
+    public void J27_MissionEventsFadePowerUpAndDeclineAborts()
+    {
+        Load();
+        var car = Add<ForkliftCarControl>(s.player);
+        var jump = Add<ForkliftJump>(s.player);
+        Material red = new Material("Red"), redWheel = new Material("RedWheel");
+        var tank = Add<MeshRenderer>(Obj("Tank", s.player));
+        var wheel = Add<MeshRenderer>(Obj("Wheel", s.player));
+        Add<ForkliftCustomizer>(s.player, new { redTankMat = red, redWheelMat = redWheel, tankMeshRenderer = tank, wheelRenderers = new[] { wheel } });
+        GameObject decline = Obj("Mission16Event", null, false), dialog = Obj("Dialog", decline);
+        Add<Mission16StartEvent>(decline, new { dialogObj = dialog });
+        M m16 = Mission(16, new[] { T(null, 0f, decline) });
+        GameObject ev4 = Obj("Mission04Event", null, false), ev11 = Obj("Mission11Event", null, false), ev12 = Obj("Mission12Event", null, false);
+        GameObject cam = Obj("EventCam", null, false), loader = Obj("WheelLoader", null, false), before = Obj("Debris"), debris = Obj("ActiveDebris", null, false);
+        Add<Rigidbody>(loader);
+        Add<CommonCarControl>(loader);
+        Add<Mission04EndEvent>(ev4, new { eventCamera = cam, wheelLoader = loader, beforeDebris = before, activeDebris = debris });
+        AudioClip power = AudioClip.Create("PowerUp", 44100, 1, 44100, false);
+        Add<Mission11EndEvent>(ev11, new { eventSound = power });
+        Add<Mission12EndEvent>(ev12, new { eventSound = power });
+        M m = Mission(4, end: new[] { T(null, 0f, ev4), T(null, 0f, ev11), T(null, 0f, ev12) });
+        var endTrigger = Add<MissionEndTriggerBase>(m.c.gameObject);
+        Frames(3);
+
+        Enter(m16);
+        Assert.True(MissionManager.Instance.isShowEvent);
+        Seconds(2.1f);
+        Assert.True(dialog.activeSelf);
+        Assert.True(Cursor.visible);
+        decline.GetComponent<Mission16StartEvent>().Decline();
+        Assert.False(decline.activeSelf);
+        Assert.False(MissionManager.Instance.isShowEvent);
+        Assert.False(Saved(16, "isPlaying"));
+        Assert.False(m16.goal.activeSelf);
+        Assert.Null(MissionManager.Instance.currentMissionCtrl);
+        Seconds(1.1f);
+
+        Enter(m);
+        Seconds(1.1f);
+        Stay(m, 1.05f);
+        Seconds(1.5f);
+        Assert.True(MissionManager.Instance.isShowEvent);
+        Assert.Equal(1f, s.title.fadeGroup.alpha);
+        Assert.False(s.miniMap.activeSelf);
+        Assert.True(cam.activeSelf && debris.activeSelf && !before.activeSelf);
+        Seconds(2f);
+        Assert.True(loader.activeSelf);
+        Assert.Equal(0.1f, (float)Get(loader.GetComponent<CommonCarControl>(), "speedLimit"));
+        Seconds(6f);
+        Assert.False(ev4.activeSelf || cam.activeSelf || loader.activeSelf);
+        Assert.True(s.miniMap.activeSelf);
+        Seconds(1f);
+        Assert.True(ObscuredPrefs.GetBool("PowerUpTank"));
+        Assert.Same(red, tank.material);
+        Assert.Equal(8f, (float)car.maxForwardVelocity);
+        Seconds(3f);
+        Assert.True(ObscuredPrefs.GetBool("PowerUpJump"));
+        Assert.Same(redWheel, wheel.material);
+        Assert.Equal(7f, (float)(CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat)Get(jump, "jumpPower"));
+        Assert.Equal(2, Played(s.title.seSource, power));
+        Seconds(2.6f);
+        Assert.False(MissionManager.Instance.isShowEvent);
+        Assert.False(ev11.activeSelf || ev12.activeSelf);
+        Assert.Equal(0f, s.title.fadeGroup.alpha);
+        Assert.Equal(m.goal.transform.position, m.pallet.transform.position);
+        Assert.True((bool)(CodeStage.AntiCheat.ObscuredTypes.ObscuredBool)Get(endTrigger, "isTriggered"));
+    }
 }
