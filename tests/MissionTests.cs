@@ -15,12 +15,8 @@ public class MissionTests : GameTest
     /// <summary>One mission as the scripts read it, its parts kept for the test.</summary>
     class M { public MissionControl c; public GameObject trigger, cursor, goal, pallet, load, icon; public Collider palletCol, loadCol; public DeliveryItem item; public Transform start; }
 
-    void Load()
-    {
-        s = GameScene.Load();
-        s.player.tag = "Player";
-        pc = Add<BoxCollider>(s.player);
-    }
+    void Load() { s = GameScene.Load(); Tag(); }
+    void Tag() { s.player.tag = "Player"; pc = Add<BoxCollider>(s.player); }
 
     void Talk(params string[] ids)
     {
@@ -73,6 +69,42 @@ public class MissionTests : GameTest
             endTalkSteps = end ?? new TalkStep[0], autoStartNextMission = next, missionStartPosTf = m.start, deliveryGoalObj = m.goal,
         });
         return m;
+    }
+
+    M final;
+    GameObject barricade, liftTrigger, elevatorCam;
+    Transform lift;
+    AudioClip sound = AudioClip.Create("Sound", 44100, 1, 44100, false);
+
+    /// <summary>The final mission (16) with FinalMissionActivate, its barricade, elevator camera and the elevator with its ride trigger.</summary>
+    void Final()
+    {
+        final = Mission(16);
+        GameObject liftObj = Obj("Lift", Obj("Shaft"));
+        lift = liftObj.transform;
+        lift.localPosition = new Vector3(0f, 312.95f, 0f);
+        Add<Rigidbody>(liftObj);
+        Add<AudioSource>(liftObj);
+        liftTrigger = Obj("LiftTrigger", liftObj);
+        Add<ElevatorTrigger>(liftTrigger);
+        Add<ElevatorPlatform>(liftObj, new
+        {
+            upperLocalPos = new Vector3(0f, 320f, 0f), playerRidePosTf = Obj("RidePos", liftObj).transform,
+            moveAnimCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f), rideCam = Obj("RideCam"), moveSound = sound,
+        });
+        barricade = Obj("Barricade");
+        elevatorCam = Obj("ElevatorCam", null, false);
+        Add<FinalMissionActivate>(Obj("FinalMissionActivate"), new
+        {
+            elavatorTrigger = liftTrigger, missionStartTrigger = final.trigger, elevatorCam, barricadeObj = barricade,
+            activateSound = sound, elevatorPlatformTf = lift, animCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f),
+        });
+    }
+
+    static void SaveProgress(int missingMission, int missingNote)
+    {
+        for (int i = 1; i <= 15; i++) ObscuredPrefs.SetBool(string.Format("Mission{0:000}_Cleared", i), i != missingMission);
+        for (int i = 1; i <= 2; i++) ObscuredPrefs.SetBool("FoundArchiveNum_" + i, i != missingNote);
     }
 
     void Enter(M m, Collider c = null) { m.trigger.SendMessage("OnTriggerEnter", c ?? pc); }
@@ -314,5 +346,160 @@ public class MissionTests : GameTest
         Assert.Equal(0f, s.title.fadeGroup.alpha);
         Assert.Equal(m.goal.transform.position, m.pallet.transform.position);
         Assert.True((bool)(CodeStage.AntiCheat.ObscuredTypes.ObscuredBool)Get(endTrigger, "isTriggered"));
+    }
+    [Fact]
+    public void J28_AllMissionsAndNotesOpenTheFinalMissionAndTheElevatorRides()
+    {
+        SaveProgress(0, 0);
+        Load();
+        Final();
+        Frames(3);
+        Assert.True(GeneralGameManager.isLockControl);
+        Assert.False(barricade.activeSelf);
+        Assert.True(final.trigger.activeSelf && liftTrigger.activeSelf);
+        Seconds(1.1f);
+        Assert.Equal(316.95f, lift.localPosition.y, 2);
+        Assert.True(elevatorCam.activeSelf);
+        Assert.False(s.miniMap.activeSelf);
+        Seconds(7.5f);
+        Assert.Equal(312.95f, lift.localPosition.y, 2);
+        Assert.Equal(1, Played(s.title.seSource, sound));
+        Seconds(3.1f);
+        Assert.False(GeneralGameManager.isLockControl || elevatorCam.activeSelf);
+        Assert.True(s.miniMap.activeSelf);
+
+        System.Action build = Engine.SceneBuilders["FactoryInside"];
+        Engine.SceneBuilders["FactoryInside"] = () => { build(); Tag(); Final(); };
+        SceneManager.LoadScene("FactoryInside");
+        Frames(4);
+        Assert.Equal(312.95f, lift.localPosition.y, 2);
+        Assert.False(GeneralGameManager.isLockControl || elevatorCam.activeSelf || barricade.activeSelf);
+
+        liftTrigger.SendMessage("OnTriggerEnter", pc);
+        Assert.Same(lift, s.player.transform.parent);
+        Assert.True(s.player.GetComponent<Rigidbody>().isKinematic);
+        Seconds(9.6f);
+        Assert.Equal(320f, lift.localPosition.y, 2);
+        Assert.Null(s.player.transform.parent);
+        s.player.transform.position = lift.position + new Vector3(5f, 0f, 0f);
+        Seconds(11f);
+        Assert.Equal(312.95f, lift.localPosition.y, 2);
+        Assert.Equal(2, Played(lift.GetComponent<AudioSource>(), sound));
+    }
+
+    [Fact]
+    public void J29_TheAndroidAtTheFinalGoalPlaysTheEndingAndSavesTheTrueEnd()
+    {
+        Load();
+        Add<ForkliftCarControl>(s.player);
+        Add<ForkControl>(s.player, new { forkJoint = Add<ConfigurableJoint>(Obj("Fork", s.player)), audioSource = Add<AudioSource>(s.player) });
+        Talk("e0", "e6", "e7");
+        var tape = Add<AudioSource>(Obj("Tape"));
+        var hifi = Add<AudioSource>(Obj("HiFi"), new { clip = AudioClip.Create("Song", 50 * 44100, 1, 44100, false) });
+        GameObject roll = Obj("Endroll"), center = Obj("Center", roll), objects = Obj("EndingObjects"), hud = Obj("Hud");
+        Add<CanvasGroupAlpha>(roll);
+        Text centerText = Add<Text>(center);
+        var rect = Add<RectTransform>(Obj("RollText", roll));
+        var steps = new[] { T("e0", 2f) }.Concat(Enumerable.Repeat(T(null, 0.1f), 5)).Concat(new[] { T("e6"), T("e7") }).ToArray();
+        Add<EndingManager>(Obj("EndingManager"), new
+        {
+            endrollCanvas = roll, endrollCanvasGroup = Add<CanvasGroup>(roll), centerText = Add<EndrollCenterText>(center), endrollTextRectTf = rect,
+            tapeAudioSource = tape, hifiAudioSource = hifi, objectRoot = objects, impactSound = sound, talkSteps = steps,
+        });
+        GameObject bench = Obj("Bench");
+        Add<Rigidbody>(bench);
+        M m = Mission(16, goal: new { eagleViewCam = Obj("EagleCam"), playerAdjustPos = Obj("AdjustPos").transform, benchObj = bench, disableObjects = new[] { hud } });
+        Frames(3);
+        Enter(m);
+        Seconds(1.1f);
+
+        m.goal.SendMessage("OnTriggerEnter", m.palletCol);
+        Assert.False(hud.activeSelf);
+        Seconds(12.8f);
+        Assert.False(s.player.activeSelf || m.pallet || bench);
+        Assert.True(objects.activeSelf);
+        Assert.Equal(1, Played(s.title.seSource, sound));
+        Seconds(10f);
+        Assert.Equal("Name e0", s.talkName.text);
+        Seconds(8f);
+        Assert.StartsWith("Mes", s.talkText.text);
+        Assert.False(s.title.musicSource.isPlaying);
+        Assert.True(tape.isPlaying);
+        Seconds(9f);
+        Assert.True(roll.activeSelf);
+        Assert.Equal("Message e7 typed letter by letter", centerText.text);
+        Seconds(38f);
+        Assert.True(hifi.isPlaying && !tape.isPlaying);
+        Assert.Equal(0f, rect.anchoredPosition.y);
+        Assert.True(ObscuredPrefs.GetBool("IsClearTrueEnd_"));
+        Assert.Equal("FactoryInside", SceneManager.GetActiveScene().name);
+        Engine.SceneBuilders["Title"] = () => { Obj("PostProcess").tag = "PostProcess"; Add<UnityEngine.Rendering.PostProcessing.PostProcessVolume>(GameObject.Find("PostProcess")); };
+        Seconds(13f);
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.False(GeneralGameManager.isLockControl);
+    }
+
+    [Fact]
+    public void TheStartTriggerRefusesOthersThanThePlayerLockedPlayingClearedAndWhileAnotherMissionRuns()
+    {
+        ObscuredPrefs.SetBool("Mission003_Cleared", true);
+        ObscuredPrefs.SetBool("Mission004_isPlaying", true);
+        Load();
+        M free = Mission(1), locked = Mission(2, need: 1), cleared = Mission(3), resumed = Mission(4);
+        Frames(4);
+        Enter(free, free.loadCol);
+        Enter(locked);
+        Enter(cleared);
+        Enter(resumed);
+        Assert.False(GeneralGameManager.isLockControl);
+        Assert.False(Saved(1, "isPlaying") || Saved(2, "isPlaying") || Saved(3, "isPlaying"));
+        Seconds(1.1f);
+        Enter(free);
+        Assert.False(Saved(1, "isPlaying"));
+        Assert.Same(resumed.c, MissionManager.Instance.currentMissionCtrl);
+    }
+
+    [Fact]
+    public void TheGoalWantsASecondsRestSleepingLoadsAndThePlayerAwayAndTheExitTimerResetsWhenTheLoadReturns()
+    {
+        Load();
+        M m = Mission(1);
+        Frames(3);
+        Enter(m);
+        Seconds(1.1f);
+        GameObject checker = m.item.GetComponentInChildren<DeliveryItemChecker>().gameObject;
+        checker.SendMessage("OnTriggerExit", m.loadCol);
+        Seconds(0.5f);
+        checker.SendMessage("OnTriggerEnter", m.loadCol);
+        Seconds(1f);
+        Assert.Equal(1f, (float)m.item.exitTimeRemain);
+        Assert.False(s.failedDialog.activeInHierarchy);
+
+        m.load.GetComponent<Rigidbody>().sleeping = false;
+        Stay(m, 1.2f);
+        Assert.False(Saved(1, "Cleared"));
+        m.load.GetComponent<Rigidbody>().sleeping = true;
+        s.player.transform.position = m.goal.transform.position + new Vector3(2f, 0f, 0f);
+        Frames();
+        Stay(m, 0.2f);
+        Assert.False(Saved(1, "Cleared"));
+        s.player.transform.position = Vector3.zero;
+        m.goal.SendMessage("OnTriggerExit", m.palletCol);
+        Stay(m, 0.9f);
+        Assert.False(Saved(1, "Cleared"));
+        Stay(m, 0.2f);
+        Assert.True(Saved(1, "Cleared"));
+    }
+
+    [Theory, InlineData(15, 0), InlineData(0, 2)]
+    public void TheFinalMissionStaysClosedForOneMissingMissionOrNote(int missingMission, int missingNote)
+    {
+        SaveProgress(missingMission, missingNote);
+        Load();
+        Final();
+        Frames(4);
+        Assert.True(barricade.activeSelf);
+        Assert.False(final.trigger.activeSelf || liftTrigger.activeSelf || GeneralGameManager.isLockControl);
+        Assert.Equal(316.95f, lift.localPosition.y, 2);
     }
 }
