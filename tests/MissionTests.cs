@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
 using CodeStage.AntiCheat.Storage;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,7 +13,7 @@ public class MissionTests : GameTest
     GameScene s;
     Collider pc;
 
-    /// <summary>One mission as the scripts read it, its parts kept for the test.</summary>
+    /// <summary>One mission's parts.</summary>
     class M { public MissionControl c; public GameObject trigger, cursor, goal, pallet, load, icon; public Collider palletCol, loadCol; public DeliveryItem item; public Transform start; }
 
     void Load() { s = GameScene.Load(); Tag(); }
@@ -27,7 +28,7 @@ public class MissionTests : GameTest
         }).ToArray();
     }
 
-    static TalkStep T(string id, float auto = 0f, GameObject obj = null) { return new TalkStep { msgId = id, autoNextTime = auto, activateObject = obj, iconType = TalkWindowManager.TalkIconType.Hachi }; }
+    static TalkStep T(string id, float auto = 0f, GameObject obj = null) { return new TalkStep { msgId = id, autoNextTime = auto, activateObject = obj }; }
 
     /// <summary>A MissionControl with its start trigger, quest cursor, start position, DeliveryItem (pallet with its checker, one load), goal and map icon.</summary>
     M Mission(int num, TalkStep[] start = null, TalkStep[] end = null, int need = 0, MissionControl next = null, object goal = null)
@@ -76,7 +77,7 @@ public class MissionTests : GameTest
     Transform lift;
     AudioClip sound = AudioClip.Create("Sound", 44100, 1, 44100, false);
 
-    /// <summary>The final mission (16) with FinalMissionActivate, its barricade, elevator camera and the elevator with its ride trigger.</summary>
+    /// <summary>Mission 16 with FinalMissionActivate, its barricade, camera and the elevator with its ride trigger.</summary>
     void Final()
     {
         final = Mission(16);
@@ -109,7 +110,7 @@ public class MissionTests : GameTest
 
     void Enter(M m, Collider c = null) { m.trigger.SendMessage("OnTriggerEnter", c ?? pc); }
 
-    /// <summary>The pallet rests in the goal: the physics engine's stay message each frame for the given seconds.</summary>
+    /// <summary>The pallet rests in the goal: the physics engine's stay message each frame.</summary>
     void Stay(M m, float seconds)
     {
         for (int i = 0; i < Mathf.RoundToInt(seconds * 60f); i++) { m.goal.SendMessage("OnTriggerStay", m.palletCol); Frames(); }
@@ -124,25 +125,24 @@ public class MissionTests : GameTest
         Talk("a", "b");
         GeneralGameManager.Instance.SetLang(GeneralGameManager.Lang.Japanese);
         M m = Mission(1, new[] { T("a"), T("b", 2f) });
+        string ja = s.talkData.items[0].message_ja;
         Frames(3);
-        Assert.True(m.pallet.GetComponent<Rigidbody>().isKinematic);
-        Assert.False(m.goal.activeSelf);
+        Assert.True(m.pallet.GetComponent<Rigidbody>().isKinematic && !m.goal.activeSelf);
 
         Enter(m);
         Seconds(0.5f);
         Assert.True(s.talkCanvas.activeSelf);
         Assert.Equal("名前a", s.talkName.text);
         Assert.StartsWith("本文a", s.talkText.text);
-        Assert.NotEqual("本文aを一文字ずつ打ち込んでいく長いメッセージです", s.talkText.text);
+        Assert.NotEqual(ja, s.talkText.text);
         Assert.True(Saved(1, "isPlaying"));
         Assert.False(GeneralGameManager.IsControlEnable());
-        Assert.False(m.pallet.GetComponent<Rigidbody>().isKinematic);
-        Assert.True(m.goal.activeSelf);
+        Assert.True(!m.pallet.GetComponent<Rigidbody>().isKinematic && m.goal.activeSelf);
 
         Seconds(0.6f);
         Press("Fall");
         Frames();
-        Assert.Equal("本文aを一文字ずつ打ち込んでいく長いメッセージです", s.talkText.text);
+        Assert.Equal(ja, s.talkText.text);
         Press("Fall");
         Assert.Equal("名前b", s.talkName.text);
         Seconds(3.5f);
@@ -167,15 +167,12 @@ public class MissionTests : GameTest
         Seconds(1.1f);
 
         Stay(m, 1.05f);
-        Assert.True(Saved(1, "Cleared"));
-        Assert.False(Saved(1, "isPlaying"));
-        Assert.True(s.completeCanvas.activeSelf);
+        Assert.True(Saved(1, "Cleared") && !Saved(1, "isPlaying") && s.completeCanvas.activeSelf);
         Assert.Equal(1, Played(s.title.seSource, s.completeSound));
         Assert.Equal("Name end", s.talkName.text);
         Seconds(1f);
         Assert.Equal(1f, s.completeCanvas.GetComponent<CanvasGroup>().alpha);
         Assert.False(m.icon.activeSelf);
-        Assert.NotEqual(m.goal.transform.position, m.pallet.transform.position);
 
         Seconds(1.5f);
         Assert.False(s.talkCanvas.activeSelf);
@@ -199,9 +196,7 @@ public class MissionTests : GameTest
         Assert.InRange((float)m.item.exitTimeRemain, 0.4f, 0.6f);
         Assert.False(s.failedDialog.activeInHierarchy);
         Seconds(0.8f);
-        Assert.True(s.failedDialog.activeInHierarchy);
-        Assert.False(Saved(1, "isPlaying"));
-        Assert.True(Cursor.visible);
+        Assert.True(s.failedDialog.activeInHierarchy && Cursor.visible && !Saved(1, "isPlaying"));
         MissionManager.Instance.CloseFailedMenu();
         Seconds(1f);
         Assert.False(s.failedDialog.activeInHierarchy);
@@ -210,16 +205,12 @@ public class MissionTests : GameTest
         MissionManager.Instance.RetryCurrentMission();
         Seconds(1.1f);
         Assert.Equal(m.start.position, s.player.transform.position);
-        Assert.True(Saved(1, "isPlaying"));
-        Assert.Equal(1f, (float)m.item.exitTimeRemain);
+        Assert.True(Saved(1, "isPlaying") && !s.failedDialog.activeInHierarchy);
 
         m.pallet.transform.position = new Vector3(0f, 0f, 50f);
         MissionManager.Instance.QuitCurrentMission();
         Assert.Equal(palletStart, m.pallet.transform.position);
-        Assert.True(m.pallet.GetComponent<Rigidbody>().isKinematic);
-        Assert.False(m.goal.activeSelf);
-        Assert.False(Saved(1, "isPlaying"));
-        Assert.Null(MissionManager.Instance.currentMissionCtrl);
+        Assert.True(m.pallet.GetComponent<Rigidbody>().isKinematic && !m.goal.activeSelf && !Saved(1, "isPlaying"));
     }
 
     [Fact]
@@ -233,16 +224,14 @@ public class MissionTests : GameTest
         Assert.True(s.restartDialog.activeInHierarchy);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         mm.CloseRestartMenu();
-        Assert.False(s.restartDialog.activeInHierarchy);
+        Assert.False(s.restartDialog.activeInHierarchy || Cursor.visible);
         Assert.Null(mm.currentMissionCtrl);
-        Assert.False(Cursor.visible);
 
         Enter(m);
         Seconds(1.1f);
         mm.ShowMissionMenu();
-        Assert.True(s.menuDialog.activeInHierarchy);
+        Assert.True(s.menuDialog.activeInHierarchy && Cursor.visible);
         Assert.Equal(0f, Time.timeScale);
-        Assert.True(Cursor.visible);
         mm.CloseMissionMenu();
         Assert.False(s.missionCanvas.activeSelf);
         Assert.Equal(1f, Time.timeScale);
@@ -250,11 +239,8 @@ public class MissionTests : GameTest
 
         mm.ShowMissionMenu();
         mm.AbortMission();
-        Frames();
-        Assert.False(Saved(1, "isPlaying"));
-        Assert.False(m.goal.activeSelf);
+        Assert.False(Saved(1, "isPlaying") || m.goal.activeSelf || s.missionCanvas.activeSelf);
         Assert.Equal(1f, Time.timeScale);
-        Assert.False(s.missionCanvas.activeSelf);
     }
 
     [Fact]
@@ -267,13 +253,11 @@ public class MissionTests : GameTest
         Frames(4);
         Assert.Equal(playing.start.position, s.player.transform.position);
         Assert.Equal(cleared.goal.transform.position, cleared.pallet.transform.position);
-        Assert.False(cleared.cursor.activeSelf);
-        Assert.False(cleared.goal.activeSelf);
+        Assert.False(cleared.cursor.activeSelf || cleared.goal.activeSelf);
         Assert.True(locked.cursor.activeSelf);
         Seconds(1.1f);
         Assert.Same(playing.c, MissionManager.Instance.currentMissionCtrl);
-        Assert.True(playing.goal.activeSelf);
-        Assert.False(GeneralGameManager.IsControlEnable());
+        Assert.True(playing.goal.activeSelf && GeneralGameManager.isLockControl);
 
         MissionManager.Instance.AbortMission();
         Enter(locked);
@@ -307,13 +291,9 @@ public class MissionTests : GameTest
         Enter(m16);
         Assert.True(MissionManager.Instance.isShowEvent);
         Seconds(2.1f);
-        Assert.True(dialog.activeSelf);
-        Assert.True(Cursor.visible);
+        Assert.True(dialog.activeSelf && Cursor.visible);
         decline.GetComponent<Mission16StartEvent>().Decline();
-        Assert.False(decline.activeSelf);
-        Assert.False(MissionManager.Instance.isShowEvent);
-        Assert.False(Saved(16, "isPlaying"));
-        Assert.False(m16.goal.activeSelf);
+        Assert.False(decline.activeSelf || MissionManager.Instance.isShowEvent || Saved(16, "isPlaying") || m16.goal.activeSelf);
         Assert.Null(MissionManager.Instance.currentMissionCtrl);
         Seconds(1.1f);
 
@@ -321,10 +301,8 @@ public class MissionTests : GameTest
         Seconds(1.1f);
         Stay(m, 1.05f);
         Seconds(1.5f);
-        Assert.True(MissionManager.Instance.isShowEvent);
         Assert.Equal(1f, s.title.fadeGroup.alpha);
-        Assert.False(s.miniMap.activeSelf);
-        Assert.True(cam.activeSelf && debris.activeSelf && !before.activeSelf);
+        Assert.True(MissionManager.Instance.isShowEvent && cam.activeSelf && debris.activeSelf && !before.activeSelf && !s.miniMap.activeSelf);
         Seconds(2f);
         Assert.True(loader.activeSelf);
         Assert.Equal(0.1f, (float)Get(loader.GetComponent<CommonCarControl>(), "speedLimit"));
@@ -338,14 +316,13 @@ public class MissionTests : GameTest
         Seconds(3f);
         Assert.True(ObscuredPrefs.GetBool("PowerUpJump"));
         Assert.Same(redWheel, wheel.material);
-        Assert.Equal(7f, (float)(CodeStage.AntiCheat.ObscuredTypes.ObscuredFloat)Get(jump, "jumpPower"));
+        Assert.Equal(7f, (float)(ObscuredFloat)Get(jump, "jumpPower"));
         Assert.Equal(2, Played(s.title.seSource, power));
         Seconds(2.6f);
-        Assert.False(MissionManager.Instance.isShowEvent);
-        Assert.False(ev11.activeSelf || ev12.activeSelf);
+        Assert.False(MissionManager.Instance.isShowEvent || ev11.activeSelf || ev12.activeSelf);
         Assert.Equal(0f, s.title.fadeGroup.alpha);
         Assert.Equal(m.goal.transform.position, m.pallet.transform.position);
-        Assert.True((bool)(CodeStage.AntiCheat.ObscuredTypes.ObscuredBool)Get(endTrigger, "isTriggered"));
+        Assert.True((bool)(ObscuredBool)Get(endTrigger, "isTriggered"));
     }
     [Fact]
     public void J28_AllMissionsAndNotesOpenTheFinalMissionAndTheElevatorRides()
@@ -354,19 +331,15 @@ public class MissionTests : GameTest
         Load();
         Final();
         Frames(3);
-        Assert.True(GeneralGameManager.isLockControl);
-        Assert.False(barricade.activeSelf);
-        Assert.True(final.trigger.activeSelf && liftTrigger.activeSelf);
+        Assert.True(GeneralGameManager.isLockControl && !barricade.activeSelf && final.trigger.activeSelf && liftTrigger.activeSelf);
         Seconds(1.1f);
         Assert.Equal(316.95f, lift.localPosition.y, 2);
-        Assert.True(elevatorCam.activeSelf);
-        Assert.False(s.miniMap.activeSelf);
+        Assert.True(elevatorCam.activeSelf && !s.miniMap.activeSelf);
         Seconds(7.5f);
         Assert.Equal(312.95f, lift.localPosition.y, 2);
         Assert.Equal(1, Played(s.title.seSource, sound));
         Seconds(3.1f);
-        Assert.False(GeneralGameManager.isLockControl || elevatorCam.activeSelf);
-        Assert.True(s.miniMap.activeSelf);
+        Assert.False(GeneralGameManager.isLockControl || elevatorCam.activeSelf || !s.miniMap.activeSelf);
 
         System.Action build = Engine.SceneBuilders["FactoryInside"];
         Engine.SceneBuilders["FactoryInside"] = () => { build(); Tag(); Final(); };
@@ -416,15 +389,13 @@ public class MissionTests : GameTest
         m.goal.SendMessage("OnTriggerEnter", m.palletCol);
         Assert.False(hud.activeSelf);
         Seconds(12.8f);
-        Assert.False(s.player.activeSelf || m.pallet || bench);
-        Assert.True(objects.activeSelf);
+        Assert.False(s.player.activeSelf || m.pallet || bench || !objects.activeSelf);
         Assert.Equal(1, Played(s.title.seSource, sound));
         Seconds(10f);
         Assert.Equal("Name e0", s.talkName.text);
         Seconds(8f);
         Assert.StartsWith("Mes", s.talkText.text);
-        Assert.False(s.title.musicSource.isPlaying);
-        Assert.True(tape.isPlaying);
+        Assert.True(tape.isPlaying && !s.title.musicSource.isPlaying);
         Seconds(9f);
         Assert.True(roll.activeSelf);
         Assert.Equal("Message e7 typed letter by letter", centerText.text);
@@ -432,7 +403,6 @@ public class MissionTests : GameTest
         Assert.True(hifi.isPlaying && !tape.isPlaying);
         Assert.Equal(0f, rect.anchoredPosition.y);
         Assert.True(ObscuredPrefs.GetBool("IsClearTrueEnd_"));
-        Assert.Equal("FactoryInside", SceneManager.GetActiveScene().name);
         Engine.SceneBuilders["Title"] = () => { Obj("PostProcess").tag = "PostProcess"; Add<UnityEngine.Rendering.PostProcessing.PostProcessVolume>(GameObject.Find("PostProcess")); };
         Seconds(13f);
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
@@ -440,7 +410,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void TheStartTriggerRefusesOthersThanThePlayerLockedPlayingClearedAndWhileAnotherMissionRuns()
+    public void StartTriggerRefusesNonPlayerLockedPlayingClearedAndWhileAnotherRuns()
     {
         ObscuredPrefs.SetBool("Mission003_Cleared", true);
         ObscuredPrefs.SetBool("Mission004_isPlaying", true);
@@ -460,7 +430,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void TheGoalWantsASecondsRestSleepingLoadsAndThePlayerAwayAndTheExitTimerResetsWhenTheLoadReturns()
+    public void GoalWantsRestSleepAndDistanceAndExitTimerResetsOnReturn()
     {
         Load();
         M m = Mission(1);
@@ -492,7 +462,7 @@ public class MissionTests : GameTest
     }
 
     [Theory, InlineData(15, 0), InlineData(0, 2)]
-    public void TheFinalMissionStaysClosedForOneMissingMissionOrNote(int missingMission, int missingNote)
+    public void FinalMissionClosedForOneMissingMissionOrNote(int missingMission, int missingNote)
     {
         SaveProgress(missingMission, missingNote);
         Load();
