@@ -182,6 +182,7 @@ public class MissionTests : GameTest
         count.SetActive(true);
         Assert.Equal("1 / 16", countText.text);
     }
+
     [Fact]
     public void J24_TheLoadOffItsPalletFailsTheMissionAndRetryOrQuitFollow()
     {
@@ -263,6 +264,7 @@ public class MissionTests : GameTest
         Enter(locked);
         Assert.True(Saved(3, "isPlaying"));
     }
+
     [Fact]
     public void J27_MissionEventsFadePowerUpAndDeclineAborts()
     {
@@ -324,6 +326,7 @@ public class MissionTests : GameTest
         Assert.Equal(m.goal.transform.position, m.pallet.transform.position);
         Assert.True((bool)(ObscuredBool)Get(endTrigger, "isTriggered"));
     }
+
     [Fact]
     public void J28_AllMissionsAndNotesOpenTheFinalMissionAndTheElevatorRides()
     {
@@ -367,6 +370,7 @@ public class MissionTests : GameTest
         Add<ForkliftCarControl>(s.player);
         Add<ForkControl>(s.player, new { forkJoint = Add<ConfigurableJoint>(Obj("Fork", s.player)), audioSource = Add<AudioSource>(s.player) });
         Talk("e0", "e6", "e7");
+        Engine.SceneBuilders["Title"] = () => Add<UnityEngine.Rendering.PostProcessing.PostProcessVolume>(Obj("PostProcess")).tag = "PostProcess";
         var tape = Add<AudioSource>(Obj("Tape"));
         var hifi = Add<AudioSource>(Obj("HiFi"), new { clip = AudioClip.Create("Song", 50 * 44100, 1, 44100, false) });
         GameObject roll = Obj("Endroll"), center = Obj("Center", roll), objects = Obj("EndingObjects"), hud = Obj("Hud");
@@ -403,7 +407,6 @@ public class MissionTests : GameTest
         Assert.True(hifi.isPlaying && !tape.isPlaying);
         Assert.Equal(0f, rect.anchoredPosition.y);
         Assert.True(ObscuredPrefs.GetBool("IsClearTrueEnd_"));
-        Engine.SceneBuilders["Title"] = () => { Obj("PostProcess").tag = "PostProcess"; Add<UnityEngine.Rendering.PostProcessing.PostProcessVolume>(GameObject.Find("PostProcess")); };
         Seconds(13f);
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
         Assert.False(GeneralGameManager.isLockControl);
