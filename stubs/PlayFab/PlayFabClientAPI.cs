@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using PlayFab.ClientModels;
 
 namespace PlayFab
@@ -79,8 +80,9 @@ namespace PlayFab
             Answer(PlayFabServer.GetTitleData(request, out PlayFabError error), error, resultCallback, errorCallback);
         }
 
-        static void Answer<T>(T result, PlayFabError error, Action<T> resultCallback, Action<PlayFabError> errorCallback)
+        static void Answer<T>(T result, PlayFabError error, Action<T> resultCallback, Action<PlayFabError> errorCallback, [CallerMemberName] string call = null)
         {
+            PlayFabServer.Calls.Add(call);
             if (error != null)
             {
                 errorCallback?.Invoke(error);

@@ -34,6 +34,9 @@ namespace PlayFab
         /// <summary>JSON object file (string -> string) GetTitleData reads; defaults to the PLAYFAB_TITLE_DATA environment variable.</summary>
         public static string TitleDataPath = Environment.GetEnvironmentVariable("PLAYFAB_TITLE_DATA");
 
+        /// <summary>The client calls received, by name, in order.</summary>
+        public static readonly List<string> Calls = new List<string>();
+
         /// <summary>PlayFabId of the logged-in account, or null.</summary>
         public static string CurrentPlayFabId
         {
@@ -47,6 +50,7 @@ namespace PlayFab
             current = null;
             random = new Random(1);
             ticketCount = 0;
+            Calls.Clear();
             TitleDataPath = Environment.GetEnvironmentVariable("PLAYFAB_TITLE_DATA");
         }
 
