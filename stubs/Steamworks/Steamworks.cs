@@ -94,11 +94,14 @@ namespace Steamworks
     {
         static readonly HashSet<string> pending = new HashSet<string>();
         static readonly HashSet<string> stored = new HashSet<string>();
+        /// <summary>Host: the next n StoreStats calls fail, as before Steam has received the user's stats.</summary>
+        public static int failStores;
 
         public static bool SetAchievement(string pchName) { pending.Add(pchName); return true; }
 
         public static bool StoreStats()
         {
+            if (failStores > 0) { failStores--; return false; }
             stored.UnionWith(pending);
             pending.Clear();
             return true;
@@ -108,7 +111,7 @@ namespace Steamworks
         public static bool IsStored(string pchName) { return stored.Contains(pchName); }
 
         /// <summary>Host: forgets every achievement.</summary>
-        public static void Reset() { pending.Clear(); stored.Clear(); }
+        public static void Reset() { pending.Clear(); stored.Clear(); failStores = 0; }
     }
 
     public class Callback<T>
