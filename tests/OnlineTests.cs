@@ -68,4 +68,50 @@ public class OnlineTests : GameTest
         Assert.False(PlayFabPlayerData.Instance.isUpdating);
         Assert.False(PlayFabStatsManager.Instance.isUpdating);
     }
+
+    [Fact]
+    public void J40_TheFourBoardsShowTheStoredScores()
+    {
+        foreach (var (id, name, month, all) in new[] { ("a", "Ann", -1200, 300), ("b", "Bob", 0, 0), ("c", "Cid", 500, -900), ("d", "Me", 800, 100) })
+        {
+            SignIn(id, name);
+            PlayFabStatsManager.Instance.UpdatePlayerStats(month, "MonthlyScore");
+            PlayFabStatsManager.Instance.UpdatePlayerStats(all, "AllScore");
+        }
+        var b = Add<LeaderBoardManager>(Obj("LeaderBoardManager"));
+        b.GetMonthlyTopLeaderboard("MonthlyScore");
+        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
+        b.GetAllTopLeaderboard("AllScore");
+        b.GetAllTopLeaderboardAroundPlayer("AllScore");
+
+        string Rows(System.Collections.Generic.List<LeaderBoardManager.LeaderboardItem> l) =>
+            string.Join(" ", l.Select(r => r.rank + r.name + r.value + (r.isMe ? "*" : "")));
+        Assert.Equal("1Me800* 2Cid500 4Ann1200", Rows(b.monthlyTopLeaderboardItems));
+        Assert.Equal("1Me800* 2Cid500 4Ann1200", Rows(b.monthlyAroundLeaderboardItems));
+        Assert.Equal("1Ann300 2Me100* 4Cid900", Rows(b.allTopLeaderboardItems));
+        Assert.Equal("1Ann300 2Me100* 4Cid900", Rows(b.allAroundLeaderboardItems));
+        Assert.False(b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard);
+    }
+
+    [Fact]
+    public void J41_SharedObjectsPlaceOneDamagedForkliftPerLoggedOffPlayer()
+    {
+        string J(string n, int x) => $"{{\"displayName\":\"{n}\",\"message\":\"hi {n}\",\"position\":{{\"x\":{x},\"y\":0,\"z\":2}},\"rotation\":{{\"x\":0,\"y\":1,\"z\":0,\"w\":0}}}}";
+        P.TitleDataPath = Path.GetTempFileName();
+        File.WriteAllText(P.TitleDataPath, $"{{\"ObjectPositions\":{{}},\"PlayerLogoffPositions\":{{\"playerLogoffPosition\":[{J("Ann", 4)},{J("Bob", -6)}]}}}}");
+        SignIn("me", "Me");
+        GameObject prefab = Engine.Asset("PlayerDamagedForklift");
+        Add<PlayerDamagedForklift>(prefab);
+        Add<SharedObjectManager>(Obj("SharedObjectManager"), new { playerDamagedPfs = prefab });
+        Add<DebugController>(Obj("Debug"));
+        Click("Get\nTitleData");
+        Assert.True(PlayFabTitleData.Instance.isReady);
+        Assert.Equal(2, PlayFabTitleData.Instance.sharedPlayerLogOffPosition.playerLogoffPosition.Length);
+        Click("Get\nSharedObj");
+
+        var placed = Object.FindObjectsOfType<PlayerDamagedForklift>();
+        Assert.Equal("Ann hi Ann (4.00, 0.00, 2.00) 180;Bob hi Bob (-6.00, 0.00, 2.00) 180", string.Join(";", placed.Select(f =>
+            $"{Get(f, "playerName")} {Get(f, "message")} {f.transform.position} {Mathf.RoundToInt(f.transform.eulerAngles.y)}")));
+        File.Delete(P.TitleDataPath);
+    }
 }
