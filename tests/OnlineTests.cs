@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.Storage;
 using PlayFab;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Host;
 using P = PlayFab.PlayFabServer;
@@ -19,6 +21,11 @@ public class OnlineTests : GameTest
         Engine.Reset("Title");
         P.Logout();
         TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
+        SignedIn(id, name);
+    }
+
+    static void SignedIn(string id, string name)
+    {
         PlatformManager.instance.playerID = id;
         PlatformManager.instance.playerName = name;
         Frames(5);
@@ -44,17 +51,14 @@ public class OnlineTests : GameTest
         Fab.GetDisplayName();
         Assert.True(Fab.isError);
         Assert.True(Logged("Got an error PlayFab : NotAuthenticated"));
-        Engine.Log.Clear();
     }
 
     [Fact]
     public void J39_TheDebugButtonStoresTheLogOffTimeAndPosition()
     {
         GameScene s = GameScene.Load();
-        PlatformManager.instance.playerID = "p1";
-        PlatformManager.instance.playerName = "Ann";
         Add<DebugController>(Obj("Debug"));
-        Frames(5);
+        SignedIn("p1", "Ann");
         s.player.transform.SetPositionAndRotation(new Vector3(3f, 1f, -7f), Quaternion.Euler(0f, 90f, 0f));
         Click("Update\nUserLogoffData");
 
@@ -84,7 +88,7 @@ public class OnlineTests : GameTest
         b.GetAllTopLeaderboard("AllScore");
         b.GetAllTopLeaderboardAroundPlayer("AllScore");
 
-        string Rows(System.Collections.Generic.List<LeaderBoardManager.LeaderboardItem> l) =>
+        string Rows(List<LeaderBoardManager.LeaderboardItem> l) =>
             string.Join(" ", l.Select(r => r.rank + r.name + r.value + (r.isMe ? "*" : "")));
         Assert.Equal("1Me800* 2Cid500 4Ann1200", Rows(b.monthlyTopLeaderboardItems));
         Assert.Equal("1Me800* 2Cid500 4Ann1200", Rows(b.monthlyAroundLeaderboardItems));
@@ -113,5 +117,125 @@ public class OnlineTests : GameTest
         Assert.Equal("Ann hi Ann (4.00, 0.00, 2.00) 180;Bob hi Bob (-6.00, 0.00, 2.00) 180", string.Join(";", placed.Select(f =>
             $"{Get(f, "playerName")} {Get(f, "message")} {f.transform.position} {Mathf.RoundToInt(f.transform.eulerAngles.y)}")));
         File.Delete(P.TitleDataPath);
+    }
+
+    [Fact]
+    public void J42_SteamGivesTheIdentityStoresTheAchievementPausesAndRefusesTheLicence()
+    {
+        GameScene s = GameScene.Load();
+        PlatformManager.instance.platformType = PlatformManager.PlatformType.Steam;
+        Add<SteamPlatform>(Obj("SteamPlatform"), new { appId = 1000000u, dontDestroyOnLoad = true });
+        GameObject root = Obj("EndingObjects"), canvas = Obj("EndrollCanvas"), center = Obj("CenterText");
+        Add<Text>(center);
+        Add<EndingManager>(Obj("EndingManager"), new
+        {
+            endrollCanvas = canvas, endrollCanvasGroup = Add<CanvasGroup>(canvas), centerText = Add<EndrollCenterText>(center),
+            endrollTextRectTf = Add<RectTransform>(Obj("EndrollText")), objectRoot = root, impactSound = AudioClip.Create("Impact", 1, 1, 44100, false),
+        });
+        Add<DebugController>(Obj("Debug"));
+        Frames(2);
+        Assert.Equal(SteamFriends.GetPersonaName(), PlatformManager.instance.playerName);
+        Assert.Equal(SteamUser.GetSteamID().ToString(), PlatformManager.instance.playerID);
+
+        SteamUserStats.failStores = 2;
+        Click("Start\nEnding");
+        Assert.True(root.activeSelf);
+        Frames(2);
+        Assert.False(SteamUserStats.IsStored("CompleteMission16"));
+        Frames();
+        Assert.True(SteamUserStats.IsStored("CompleteMission16"));
+
+        Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 0 });
+        Assert.False(PauseManager.Instance.isPause);
+        Callback<GameOverlayActivated_t>.Raise(new GameOverlayActivated_t { m_bActive = 1 });
+        Assert.True(s.pauseCanvas.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+
+        Click("Steam\nOwnerCheck");
+        Assert.True(Logged("Entitlement result:k_EUserHasLicenseResultDoesNotHaveLicense"));
+        Assert.True(Application.hasQuit);
+    }
+
+    [Fact]
+    public void J43_TheDebugButtonsSaveTheirChangesAndTheLabelsShowTheAxes()
+    {
+        GameScene s = GameScene.Load();
+        Material red = new Material("Red"), plain = new Material("Plain");
+        var tank = Add<MeshRenderer>(Obj("Tank", s.player));
+        var wheel = Add<MeshRenderer>(Obj("Wheel", s.player));
+        var car = Add<ForkliftCarControl>(s.player);
+        Add<ForkliftJump>(s.player);
+        Add<ForkliftCustomizer>(s.player, new { normalTankMat = plain, redTankMat = red, tankMeshRenderer = tank, normalWheelMat = plain, redWheelMat = red, wheelRenderers = new[] { wheel } });
+        Add<DebugController>(Obj("Debug"));
+        Input.SetAxis("Horizontal", 0.5f);
+        Input.SetAxis("Vertical", -1f);
+        Frames(2);
+        Assert.Equal(new[] { "X:0.5", "Y:-1" }, GUI.Labels);
+        Assert.Equal(plain, tank.material);
+
+        int t = GameDefines.GetLogOffTime();
+        Click("Check\nTime");
+        Assert.True(Logged("Time:" + t) || Logged("Time:" + (t + 1)));
+        foreach (string b in new[] { "GetAll\nArchive", "Clear\nAllMission", "Clear\nTrueEnd", "PowerUp\nTankJump" }) Click(b);
+        string[] keys = { "FoundArchiveNum_1", "FoundArchiveNum_2", "Mission001_Cleared", "Mission003_Cleared", "IsClearTrueEnd_", "PowerUpTank", "PowerUpJump" };
+        Assert.All(keys, k => Assert.True(ObscuredPrefs.GetBool(k)));
+        Assert.Equal((red, red, 8f), (tank.material, wheel.material, (float)car.maxForwardVelocity));
+
+        Click("Delete\nPlayData");
+        Assert.All(keys, k => Assert.False(ObscuredPrefs.HasKey(k)));
+    }
+
+    [Fact]
+    public void CallsWithoutASessionTicketDoNothing()
+    {
+        TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
+        var old = new LeaderBoardManager.LeaderboardItem { rank = 1, name = "Old" };
+        var b = Add<LeaderBoardManager>(Obj("LeaderBoardManager"), new { monthlyTopLeaderboardItems = new List<LeaderBoardManager.LeaderboardItem> { old } });
+        Frames(5);
+        PlayFabStatsManager.Instance.UpdatePlayerStats(5, "MonthlyScore");
+        PlayFabPlayerData.Instance.UpdateUserLogOffData();
+        PlayFabTitleData.Instance.GetAllTitleData();
+        b.GetMonthlyTopLeaderboard("MonthlyScore");
+        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
+        b.GetAllTopLeaderboard("AllScore");
+        b.GetAllTopLeaderboardAroundPlayer("AllScore");
+        Frames(2);
+
+        Assert.Empty(P.Calls);
+        Assert.Equal(new[] { old }, b.monthlyTopLeaderboardItems);
+        Assert.False(b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard);
+        Assert.False(PlayFabStatsManager.Instance.isUpdating || PlayFabPlayerData.Instance.isUpdating || PlayFabTitleData.Instance.isUpdating);
+    }
+
+    [Fact]
+    public void TheDisplayNameIsLeftAloneWhenItMatchesAndChangedWhenNot()
+    {
+        SignIn("a", "Ann");
+        SignIn("a", "Ann");
+        Assert.Equal(new[] { "LoginWithCustomID", "GetAccountInfo" }, P.Calls.Skip(3));
+        SignIn("a", "Annie");
+        Assert.Equal("UpdateUserTitleDisplayName", P.Calls.Last());
+        Assert.Equal("Annie", P.GetDisplayName(Fab.playfabID));
+        Assert.Equal("Annie", Fab.displayName);
+    }
+
+    [Fact]
+    public void FailedCallsSetTheFlagsTheCodeSets()
+    {
+        GameScene.Load();
+        SignedIn("p1", "Ann");
+        var b = Add<LeaderBoardManager>(Obj("LeaderBoardManager"));
+        P.Logout();
+        P.Calls.Clear();
+        PlayFabPlayerData.Instance.UpdateUserLogOffData();
+        PlayFabTitleData.Instance.GetAllTitleData();
+        b.GetMonthlyTopLeaderboard("MonthlyScore");
+        Frames();
+
+        Assert.Equal(new[] { "UpdatePlayerStatistics", "UpdateUserData", "GetTitleData", "GetLeaderboard" }, P.Calls);
+        Assert.Equal(4, Engine.Log.Count(l => l.message.StartsWith("Got an error PlayFab : NotAuthenticated")));
+        Assert.False(PlayFabStatsManager.Instance.isUpdating || PlayFabPlayerData.Instance.isUpdating || PlayFabTitleData.Instance.isUpdating);
+        Assert.False(PlayFabTitleData.Instance.isReady);
+        Assert.True(b.isRequestingMonthlyTopBoard);
     }
 }
