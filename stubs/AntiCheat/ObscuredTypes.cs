@@ -12,7 +12,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         [UnityEngine.SerializeField] bool value;
         public static implicit operator ObscuredBool(bool v) { return new ObscuredBool { value = v }; }
         public static implicit operator bool(ObscuredBool v) { return v.value; }
-        public override string ToString() { return value.ToString(); }
     }
 
     [Serializable]
@@ -21,9 +20,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         [UnityEngine.SerializeField] int value;
         public static implicit operator ObscuredInt(int v) { return new ObscuredInt { value = v }; }
         public static implicit operator int(ObscuredInt v) { return v.value; }
-        public static ObscuredInt operator ++(ObscuredInt v) { return v.value + 1; }
-        public static ObscuredInt operator --(ObscuredInt v) { return v.value - 1; }
-        public override string ToString() { return value.ToString(); }
         public string ToString(string format) { return value.ToString(format); }
     }
 
@@ -33,7 +29,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         [UnityEngine.SerializeField] float value;
         public static implicit operator ObscuredFloat(float v) { return new ObscuredFloat { value = v }; }
         public static implicit operator float(ObscuredFloat v) { return v.value; }
-        public override string ToString() { return value.ToString(); }
     }
 
     [Serializable]
@@ -45,8 +40,5 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static bool operator ==(ObscuredString a, ObscuredString b) { return (string)a == (string)b; }
         public static bool operator !=(ObscuredString a, ObscuredString b) { return !(a == b); }
         public bool Equals(ObscuredString other) { return other != null && value == other.value; }
-        public override bool Equals(object obj) { return obj is string s ? value == s : obj is ObscuredString o && Equals(o); }
-        public override int GetHashCode() { return value.GetHashCode(); }
-        public override string ToString() { return value; }
     }
 }

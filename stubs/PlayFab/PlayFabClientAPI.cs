@@ -18,7 +18,6 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         Unknown,
-        Success,
         InvalidParams,
         NotAuthenticated,
         AccountNotFound,
@@ -31,11 +30,6 @@ namespace PlayFab
         public string ErrorMessage;
         /// <summary>Always null here (prints as nothing in a string concatenation).</summary>
         public Dictionary<string, List<string>> ErrorDetails;
-
-        public override string ToString()
-        {
-            return Error + ": " + ErrorMessage;
-        }
     }
 
     public static class PlayFabClientAPI

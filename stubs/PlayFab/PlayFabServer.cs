@@ -37,12 +37,6 @@ namespace PlayFab
         /// <summary>The client calls received, by name, in order.</summary>
         public static readonly List<string> Calls = new List<string>();
 
-        /// <summary>PlayFabId of the logged-in account, or null.</summary>
-        public static string CurrentPlayFabId
-        {
-            get { return current?.PlayFabId; }
-        }
-
         /// <summary>Forgets every account, logs out and sets TitleDataPath back to the environment default.</summary>
         public static void Reset()
         {

@@ -40,7 +40,6 @@ namespace Steamworks
     {
         k_EUserHasLicenseResultHasLicense,
         k_EUserHasLicenseResultDoesNotHaveLicense,
-        k_EUserHasLicenseResultNoAuth,
     }
 
     public struct GameOverlayActivated_t

@@ -20,18 +20,12 @@ namespace UnityEngine
         public float mass = 1f;
         public Vector3 centerOfMass;
         public bool isKinematic;
-        public bool useGravity = true;
         public CollisionDetectionMode collisionDetectionMode;
         /// <summary>Host: whether the physics engine has put the body to sleep.</summary>
         public bool sleeping;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public bool IsSleeping() { return sleeping; }
-        public void Sleep() { sleeping = true; }
-        public void WakeUp() { sleeping = false; }
         public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -46,25 +40,17 @@ namespace UnityEngine
             }
             sleeping = false;
         }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
     }
 
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
     public class BoxCollider : Collider { }
-    public class SphereCollider : Collider { }
-    public class MeshCollider : Collider { }
 
     public struct WheelHit
     {
         public Collider collider;
-        public Vector3 point;
-        public Vector3 normal;
-        public float forwardSlip;
         public float sidewaysSlip;
     }
 
@@ -73,7 +59,6 @@ namespace UnityEngine
         public float motorTorque;
         public float brakeTorque;
         public float steerAngle;
-        public float radius = 0.5f;
         /// <summary>Host: the wheel's rotation speed, as the physics engine gives it.</summary>
         public float rpm;
         /// <summary>Host: whether the wheel touches the ground.</summary>
@@ -97,17 +82,12 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point;
-        public Vector3 normal;
     }
 
     public class Collision
     {
         public Collider collider;
-        public Vector3 relativeVelocity;
         public ContactPoint[] contacts = new ContactPoint[0];
-        public GameObject gameObject { get { return collider?.gameObject; } }
-        public Transform transform { get { return collider?.transform; } }
-        public Rigidbody rigidbody { get { return collider?.attachedRigidbody; } }
     }
 
     public class ConfigurableJoint : Component
@@ -128,10 +108,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
-        public Collider collider;
-        public Transform transform { get { return collider?.transform; } }
     }
 
     [Serializable]
@@ -152,10 +129,6 @@ namespace UnityEngine
             RaycastHit? hit = Raycaster?.Invoke(ray, maxDistance, layerMask);
             hitInfo = hit ?? default(RaycastHit);
             return hit.HasValue && hit.Value.distance <= maxDistance;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, ~0);
         }
     }
 
@@ -194,14 +167,12 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public Material(string name) { this.name = name; }
         public Material(Material source) { name = source.name; foreach (var c in source.colors) colors[c.Key] = c.Value; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Color GetColor(string propertyName) { return colors.TryGetValue(propertyName, out Color c) ? c : Color.black; }
         public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material shared;
         Material instance;
         public Material sharedMaterial { get { return shared; } set { shared = value; instance = null; } }
@@ -221,7 +192,6 @@ namespace UnityEngine
     public class Texture : Object { }
     public class Texture2D : Texture { }
     public class Sprite : Object { }
-    public class Camera : Behaviour { }
 
     public class AudioClip : Object
     {
@@ -238,9 +208,7 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public float time;
-        public Audio.AudioMixerGroup outputAudioMixerGroup;
         /// <summary>Every clip this source has started, in order (Play and PlayOneShot).</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
         bool playing;
@@ -248,7 +216,6 @@ namespace UnityEngine
         public bool isPlaying { get { return playing; } }
         public void Play() { playing = true; played.Add(clip); }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
         public void PlayOneShot(AudioClip oneShot) { PlayOneShot(oneShot, 1f); }
         public void PlayOneShot(AudioClip oneShot, float volumeScale) { played.Add(oneShot); }
     }
@@ -256,8 +223,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
-
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();

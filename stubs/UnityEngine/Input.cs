@@ -15,7 +15,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Escape, P, Space, Return, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, Q, R, S, T, U, V, W, X, Y, Z }
+    public enum KeyCode { None, Escape, P, Space }
 
     public static class Input
     {
@@ -34,13 +34,10 @@ namespace UnityEngine
         public static void HoldButton(string name, bool isHeld) { if (isHeld) held.Add(name); else held.Remove(name); }
         /// <summary>Host: presses a key for one frame.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
-        /// <summary>Host: presses a mouse button for one frame.</summary>
-        public static void PressMouseButton(int button) { mouseDown.Add(button); }
         /// <summary>Host: the names of the plugged joysticks ("" for an unplugged one).</summary>
         public static void SetJoystickNames(params string[] names) { joysticks = names; }
 
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static bool GetButton(string buttonName) { return held.Contains(buttonName) || down.Contains(buttonName); }
         public static bool GetButtonDown(string buttonName) { return down.Contains(buttonName); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
@@ -90,7 +87,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {

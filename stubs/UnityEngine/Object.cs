@@ -27,15 +27,12 @@ namespace UnityEngine
         public override string ToString() { return name; }
 
         public static void Destroy(Object obj) { Engine.QueueDestroy(obj); }
-        public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target is Component c ? c.gameObject : target as GameObject;
             if (go) go.transform.root.gameObject.dontDestroy = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return Engine.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Engine.Clone(original, parent); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T clone = Engine.Clone(original, null, true);
@@ -63,7 +60,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
@@ -78,7 +74,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return transformValue; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
         {
@@ -93,9 +88,6 @@ namespace UnityEngine
             else { activeSelfValue = true; if (activeInHierarchy) Engine.Activated(this); }
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type) { return AddComponent(type, null); }
 
         /// <summary>Host: adds a component with its serialized fields set before it wakes, as a scene load does.</summary>
@@ -121,7 +113,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
-        public Component GetComponent(Type t) { return components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c)); }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -164,10 +155,6 @@ namespace UnityEngine
         {
             return Engine.objects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
         }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.objects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
-        }
     }
 
     public class Component : Object
@@ -179,9 +166,7 @@ namespace UnityEngine
         public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
         public bool CompareTag(string t) { return gameObjectValue.tag == t; }
         public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return gameObjectValue.GetComponent(t); }
         public bool TryGetComponent<T>(out T component) { return gameObjectValue.TryGetComponent(out component); }
-        public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
@@ -202,7 +187,6 @@ namespace UnityEngine
                     Engine.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return enabledValue && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -224,15 +208,7 @@ namespace UnityEngine
             return co;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
-        public void StopCoroutine(IEnumerator routine) { StopCoroutine(coroutines.FirstOrDefault(c => c.Routine == routine)); }
         public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToList()) StopCoroutine(c); }
-        public void Invoke(string methodName, float time) { StartCoroutine(InvokeRoutine(methodName, time)); }
-        IEnumerator InvokeRoutine(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Engine.Call(this, methodName);
-        }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -250,16 +226,8 @@ namespace UnityEngine
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } public int order { get; set; } }
     [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines = 3, int maxLines = 3) { } }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
-    [AttributeUsage(AttributeTargets.Class)]
-    public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 }
 
 namespace UnityEngine

@@ -17,12 +17,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
     }
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
@@ -31,9 +28,6 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
         public override bool keepWaiting { get { return Time.unscaledTime < until - 1e-4f; } }
     }
-
-    public class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -79,8 +73,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         public static int renderedFrameCount { get { return frameCount; } }
 
@@ -97,7 +89,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -109,21 +101,17 @@ namespace UnityEngine
         public static void Log(object message) { Write(LogType.Log, message?.ToString()); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message?.ToString()); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(LogType.Error, message?.ToString()); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
     }
 
-    public enum SystemLanguage { English, Japanese, French, German, Chinese, Korean, Unknown }
+    public enum SystemLanguage { English, Japanese }
 
     public static class Application
     {
         internal static bool quitRequested;
         public static int targetFrameRate { get; set; }
         public static SystemLanguage systemLanguage { get; set; }
-        public static bool isPlaying { get { return true; } }
         /// <summary>True once Quit was called; the host's loop ends.</summary>
         public static bool hasQuit { get { return quitRequested; } }
 
@@ -136,7 +124,7 @@ namespace UnityEngine
         internal static void Reset() { quitRequested = false; systemLanguage = SystemLanguage.English; }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -148,7 +136,6 @@ namespace UnityEngine
     {
         internal static int level;
         public static void SetQualityLevel(int index) { level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
         public static int GetQualityLevel() { return level; }
     }
 
@@ -174,7 +161,5 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 }

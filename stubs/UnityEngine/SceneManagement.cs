@@ -7,12 +7,11 @@ using UnityEngine;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
     }
 
     public static class SceneManager
@@ -22,7 +21,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return active; }
         public static void LoadScene(string sceneName) { Engine.pendingScene = sceneName; }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadScene(sceneName); }
 
         internal static void Activate(string name) { active = new Scene { name = name }; }
         internal static void RaiseLoaded(string name) { sceneLoaded?.Invoke(active, LoadSceneMode.Single); }
@@ -32,14 +30,5 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public class UnityEvent
-    {
-        readonly System.Collections.Generic.List<UnityAction> calls = new System.Collections.Generic.List<UnityAction>();
-        public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void Invoke() { foreach (UnityAction call in calls.ToArray()) call(); }
-    }
 }

@@ -10,11 +10,7 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
-
-    public class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.UI
@@ -32,24 +28,9 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
-    public class RawImage : Graphic
-    {
-        public Texture texture;
-    }
-
-    public class Selectable : MonoBehaviour
-    {
-        public bool interactable = true;
-        public void Select() { EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject); }
-    }
-
-    public class Button : Selectable
-    {
-        public Events.UnityEvent onClick = new Events.UnityEvent();
-    }
+    public class Selectable : MonoBehaviour { }
 
     public class Slider : Selectable
     {
@@ -87,11 +68,11 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
         public InputButton button;
         public RaycastResult pointerCurrentRaycast;
     }
 
     public interface IEventSystemHandler { }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { }
 }
