@@ -34,6 +34,8 @@ namespace UnityEngine
         public static void HoldButton(string name, bool isHeld) { if (isHeld) held.Add(name); else held.Remove(name); }
         /// <summary>Host: presses a key for one frame.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
+        /// <summary>Host: presses a mouse button for one frame.</summary>
+        public static void PressMouseButton(int button) { mouseDown.Add(button); }
         /// <summary>Host: the names of the plugged joysticks ("" for an unplugged one).</summary>
         public static void SetJoystickNames(params string[] names) { joysticks = names; }
 
