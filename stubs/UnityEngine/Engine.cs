@@ -277,16 +277,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Instantiate: clones a GameObject with its children and components, references inside it pointing at the clones.</summary>
-        internal static T Clone<T>(T original, Transform parent, bool deferWake = false) where T : Object
+        /// <summary>Instantiate: clones a GameObject with its children and components, references inside it pointing at the clones; the caller wakes it.</summary>
+        internal static T Clone<T>(T original) where T : Object
         {
             GameObject source = original is Component oc ? oc.gameObject : original as GameObject;
             var map = new Dictionary<Object, Object>();
             GameObject root = CloneTree(source, map);
             root.name = source.name + "(Clone)";
             foreach (var pair in map.ToList()) if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
-            if (parent != null) root.transform.SetParent(parent, false);
-            if (!deferWake) Wake(root);
             return (T)map[original];
         }
 

@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            T clone = Engine.Clone(original, null, true);
+            T clone = Engine.Clone(original);
             GameObject go = clone is Component c ? c.gameObject : clone as GameObject;
             go.transform.SetPositionAndRotation(position, rotation);
             Engine.Wake(go);
