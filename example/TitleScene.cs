@@ -68,9 +68,7 @@ public class TitleScene
         GameObject eventSystem = Obj("EventSystem");
         Add<EventSystem>(eventSystem);
         Object.DontDestroyOnLoad(eventSystem);
-        GameObject post = Obj("PostProcess");
-        post.tag = "PostProcess";
-        s.volume = Add<PostProcessVolume>(post);
+        s.volume = PostProcess();
 
         s.defaultObj = Obj("Default");
         s.afterTrueEndObj = Obj("AfterTrueEnd");

@@ -47,7 +47,6 @@ public class ForkliftTests : GameTest
         else { SceneManager.LoadScene("FactoryInside"); Frames(1); }
         se = s.title.seSource;
         p = s.player;
-        p.tag = "Player";
         rb = p.GetComponent<Rigidbody>();
         Add<BoxCollider>(p);
         engine = Add<AudioSource>(p);

@@ -6,7 +6,6 @@
  */
 using Cinemachine;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static Host;
@@ -37,9 +36,7 @@ public class GameScene
 
     void Build()
     {
-        GameObject post = Obj("PostProcess");
-        post.tag = "PostProcess";
-        Add<PostProcessVolume>(post);
+        PostProcess();
 
         GameObject ui = Obj("UI");
         pauseCanvas = Obj("PauseCanvas", ui);
@@ -92,6 +89,7 @@ public class GameScene
         Add<MapManager>(Obj("MapManager"), new { miniMapCanvasRoot = miniMap, fullMapCanvasRoot = fullMap });
 
         player = Obj("Forklift");
+        player.tag = "Player";
         Add<Rigidbody>(player, new { mass = 1500f });
         forkCams = new[] { Obj("ForkCam0", player), Obj("ForkCam1", player) };
         Add<PlayerManager>(player, new { forkCams });

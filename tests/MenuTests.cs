@@ -30,7 +30,7 @@ public class MenuTests : GameTest
         Application.systemLanguage = language;
         TitleScene s = TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
         foreach (string scene in new[] { "FactoryInside", "WindCity" })
-            Engine.SceneBuilders[scene] = () => Add<PostProcessVolume>(Obj("PostProcess")).tag = "PostProcess";
+            Engine.SceneBuilders[scene] = () => PostProcess();
         Frames(2);
         return s;
     }

@@ -17,7 +17,7 @@ public class MissionTests : GameTest
     class M { public MissionControl c; public GameObject trigger, cursor, goal, pallet, load, icon; public Collider palletCol, loadCol; public DeliveryItem item; public Transform start; }
 
     void Load() { s = GameScene.Load(); Tag(); }
-    void Tag() { s.player.tag = "Player"; pc = Add<BoxCollider>(s.player); }
+    void Tag() { pc = Add<BoxCollider>(s.player); }
 
     void Talk(params string[] ids)
     {
@@ -370,7 +370,7 @@ public class MissionTests : GameTest
         Add<ForkliftCarControl>(s.player);
         Add<ForkControl>(s.player, new { forkJoint = Add<ConfigurableJoint>(Obj("Fork", s.player)), audioSource = Add<AudioSource>(s.player) });
         Talk("e0", "e6", "e7");
-        Engine.SceneBuilders["Title"] = () => Add<UnityEngine.Rendering.PostProcessing.PostProcessVolume>(Obj("PostProcess")).tag = "PostProcess";
+        Engine.SceneBuilders["Title"] = () => PostProcess();
         var tape = Add<AudioSource>(Obj("Tape"));
         var hifi = Add<AudioSource>(Obj("HiFi"), new { clip = AudioClip.Create("Song", 50 * 44100, 1, 44100, false) });
         GameObject roll = Obj("Endroll"), center = Obj("Center", roll), objects = Obj("EndingObjects"), hud = Obj("Hud");

@@ -2,7 +2,6 @@ using System;
 using CodeStage.AntiCheat.Storage;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VehiclePhysics;
@@ -197,7 +196,7 @@ public class StageUiTests : GameTest
         Frames(2);
         s.player.transform.position = new Vector3(7f, 0f, 9f);
         var back = Add<BackToTitleButton>(Obj("BackToTitleButton", s.pauseCanvas));
-        Engine.SceneBuilders["Title"] = () => Add<PostProcessVolume>(Obj("PostProcess")).tag = "PostProcess";
+        Engine.SceneBuilders["Title"] = () => PostProcess();
         Press("Pause");
         back.Selected();
         Frames(3);
@@ -210,7 +209,6 @@ public class StageUiTests : GameTest
     public void J34_FullMapTogglesAndTheIconsFollowAndScale()
     {
         GameScene s = GameScene.Load();
-        s.player.tag = "Player";
         MapManager.Instance.iconSizeMlpInFullMap = 2f;
         GameObject cam = Obj("MinimapCamera"), note = Obj("NoteIcon");
         cam.transform.position = new Vector3(0f, 50f, 0f);
