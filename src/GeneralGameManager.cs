@@ -157,6 +157,7 @@ public class GeneralGameManager : SingletonMonoBehaviour<GeneralGameManager>
         loadedStartSceneName = ObscuredPrefs.GetString("PlayerStartScene_", "");
         loadedPlayerPos = ObscuredPrefs.GetVector3("PlayerStartPos_", Vector3.zero);
         loadedPlayerAngle = ObscuredPrefs.GetVector3("PlayerStartAngle_", Vector3.zero);
+        isPlayerPosSetFromPref = false;
     }
 
     public bool IsSavedPlayerPositionExist()
@@ -211,6 +212,7 @@ public class GeneralGameManager : SingletonMonoBehaviour<GeneralGameManager>
         loadedPlayerPos = Vector3.zero;
         loadedPlayerAngle = Vector3.zero;
         loadedStartSceneName = "";
+        nextScenePosNum = 0;
 
         key = "PlayerStartAngle_";
         if (ObscuredPrefs.HasKey(key)) {

@@ -17,7 +17,7 @@ public class StartPosManager : SingletonMonoBehaviour<StartPosManager> {
     /// </summary>
     private void Start() {
         // 保存済みのプレイヤー位置が存在していれば強制上書きする
-        if (SingletonMonoBehaviour<GeneralGameManager>.Instance.IsSavedPlayerPositionExist() && SingletonMonoBehaviour<GeneralGameManager>.Instance.isPlayerPosSetFromPref) {
+        if (SingletonMonoBehaviour<GeneralGameManager>.Instance.IsSavedPlayerPositionExist()) {
             return;
         }
 

@@ -34,7 +34,7 @@ public class GameScene
         return s;
     }
 
-    void Build()
+    public void Build()
     {
         PostProcess();
 

@@ -94,17 +94,63 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J4_ContinueLoadsTheSavedScene()
+    public void J4_EachContinueOfARunRestoresTheSavedSpotAndANewGameOverItStartsAtEntry0()
     {
-        ObscuredPrefs.SetString("PlayerStartScene_", "WindCity");
-        TitleScene s = Title();
+        var g = new GameScene { title = Title() };
+        SceneExit exit = null;
+        Engine.SceneBuilders["FactoryInside"] = () =>
+        {
+            g.Build();
+            Add<BoxCollider>(g.player);
+            exit = Add<SceneExit>(Obj("Exit"), new { nextSceneName = "WindCity", nextScenePosNum = 1, dialogCanvas = Obj("ExitDialog") });
+        };
+        Engine.SceneBuilders["WindCity"] = g.Build;
+        Engine.SceneBuilders["Title"] = () => g.title = TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
+        void Check(string scene, Vector3 position)
+        {
+            Assert.Equal(scene, SceneManager.GetActiveScene().name);
+            Assert.Equal(position, g.player.transform.position);
+            Assert.Equal(scene, ObscuredPrefs.GetString("PlayerStartScene_"));
+            Assert.Equal(position, ObscuredPrefs.GetVector3("PlayerStartPos_", Vector3.zero));
+        }
+        void PlayPrologue()
+        {
+            while (SceneManager.GetActiveScene().name == "Title" && Time.time < 200f) Seconds(1f);
+            Seconds(1.1f);
+        }
+        void BackToTitleAndContinue(Vector3 spot)
+        {
+            g.player.transform.position = spot;
+            Press("Pause");
+            Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
+            Frames(3);
+            Assert.Equal("Title", SceneManager.GetActiveScene().name);
+            Assert.Equal(spot, ObscuredPrefs.GetVector3("PlayerStartPos_", Vector3.zero));
+            Press("Jump");
+            g.title.menu.Continue();
+            Frames(3);
+            Check("WindCity", spot);
+        }
+
         Press("Jump");
-        s.menu.Continue();
-        Assert.False(s.menuList.activeSelf);
-        Assert.True(s.loadingCanvas.activeSelf);
-        Frames(2);
-        Assert.Equal("WindCity", SceneManager.GetActiveScene().name);
-        Assert.False(s.loadingCanvas.activeSelf);
+        g.title.menu.StartBeginning();
+        PlayPrologue();
+        Check("FactoryInside", new Vector3(10f, 0f, 5f));
+        exit.gameObject.SendMessage("OnTriggerEnter", g.player.GetComponent<Collider>());
+        Seconds(1.7f);
+        Check("WindCity", new Vector3(-20f, 0f, 40f));
+
+        BackToTitleAndContinue(new Vector3(151.5f, 1.25f, -47.75f));
+        BackToTitleAndContinue(new Vector3(120f, 1f, -10f));
+
+        Press("Pause");
+        Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
+        Frames(3);
+        Press("Jump");
+        g.title.menu.StartBeginning();
+        g.title.menu.DeleteConfirmDialog(true);
+        PlayPrologue();
+        Check("FactoryInside", new Vector3(10f, 0f, 5f));
     }
 
     [Fact]
