@@ -69,6 +69,13 @@ public class SettingManager : SingletonMonoBehaviour<SettingManager> {
     }
 
     /// <summary>
+    /// 破棄された時に呼び出される
+    /// </summary>
+    private void OnDestroy() {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
+    /// <summary>
     /// シーンがロードされた時に呼び出される
     /// </summary>
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {

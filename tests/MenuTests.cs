@@ -240,6 +240,29 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void J8_SettingsSavedAtTheTitleAfterBackToTitleApplyAtTheNextSceneLoad()
+    {
+        GameScene g = GameScene.Load();
+        TitleScene s = g.title;
+        Engine.SceneBuilders["Title"] = () => TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
+        Frames(2);
+        Press("Pause");
+        Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
+        Frames(3);
+        Press("Jump");
+        Object.FindObjectOfType<OpenSettingButton>().Open();
+        s.brightness.value = 0.5f; SettingManager.Instance.ApplyBrightness();
+        s.sensitivity.value = 3f; SettingManager.Instance.ApplyViewControl();
+        SettingManager.Instance.SaveAndExit();
+
+        TitleMenu.Instance.Continue();
+        Frames(3);
+        Assert.Equal("FactoryInside", SceneManager.GetActiveScene().name);
+        Assert.Equal(-0.5f, Brightness());
+        Assert.Equal(690f, Object.FindObjectOfType<CinemachineFreeLook>().m_XAxis.m_MaxSpeed);
+    }
+
+    [Fact]
     public void J9_HelpHidesThePauseCanvasAndAKeyClosesItAfterASecond()
     {
         GameScene g = GameScene.Load();
