@@ -47,6 +47,15 @@ public class MenuTests : GameTest
     static float Mixer(TitleScene s, string name) { s.mixer.GetFloat(name, out float v); return v; }
     static float Brightness() { GameObject.FindGameObjectWithTag("PostProcess").GetComponent<PostProcessVolume>().profile.TryGetSettings(out AutoExposure ae); return ae.minLuminance.value; }
 
+    /// <summary>Pauses the stage, presses Back to Title and opens the rebuilt title's menu.</summary>
+    static void BackToTitleMenu(GameScene g)
+    {
+        Press("Pause");
+        Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
+        Frames(3);
+        Press("Jump");
+    }
+
     [Fact]
     public void J2_NewGamePlaysThePrologueInTheLanguageThenFactoryInside()
     {
@@ -121,12 +130,9 @@ public class MenuTests : GameTest
         void BackToTitleAndContinue(Vector3 spot)
         {
             g.player.transform.position = spot;
-            Press("Pause");
-            Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
-            Frames(3);
+            BackToTitleMenu(g);
             Assert.Equal("Title", SceneManager.GetActiveScene().name);
             Assert.Equal(spot, ObscuredPrefs.GetVector3("PlayerStartPos_", Vector3.zero));
-            Press("Jump");
             g.title.menu.Continue();
             Frames(3);
             Check("WindCity", spot);
@@ -143,10 +149,7 @@ public class MenuTests : GameTest
         BackToTitleAndContinue(new Vector3(151.5f, 1.25f, -47.75f));
         BackToTitleAndContinue(new Vector3(120f, 1f, -10f));
 
-        Press("Pause");
-        Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
-        Frames(3);
-        Press("Jump");
+        BackToTitleMenu(g);
         g.title.menu.StartBeginning();
         g.title.menu.DeleteConfirmDialog(true);
         PlayPrologue();
@@ -246,10 +249,7 @@ public class MenuTests : GameTest
         TitleScene s = g.title;
         Engine.SceneBuilders["Title"] = () => TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
         Frames(2);
-        Press("Pause");
-        Add<BackToTitleButton>(Obj("BackToTitleButton", g.pauseCanvas)).Selected();
-        Frames(3);
-        Press("Jump");
+        BackToTitleMenu(g);
         Object.FindObjectOfType<OpenSettingButton>().Open();
         s.brightness.value = 0.5f; SettingManager.Instance.ApplyBrightness();
         s.sensitivity.value = 3f; SettingManager.Instance.ApplyViewControl();
