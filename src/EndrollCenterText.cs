@@ -20,6 +20,10 @@ public class EndrollCenterText : MonoBehaviour {
     /// </summary>
     /// <param name="value">設定文字列</param>
     public void SetText(string value) {
+        if (text == null) {
+            text = GetComponent<Text>();
+        }
+
         text.text = value;
     }
 

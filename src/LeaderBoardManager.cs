@@ -16,8 +16,8 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
 {
     /// <summary>
     /// Each flag is set true just before its request is sent and set false at the end of that
-    /// request's success callback, so a caller can tell a list still being filled from a finished
-    /// one.
+    /// request's success callback, or when it fails, so a caller can tell a list still being filled
+    /// from a finished one.
     /// </summary>
     [Header("Leader Board temp data")]
     /// <summary>
@@ -96,7 +96,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
         {
             StatisticName = statsName,
             MaxResultsCount = MAX_RESULTS_COUNT
-        }, OnGetMonthlyTopLeaderboard, OnError);
+        }, OnGetMonthlyTopLeaderboard, error => { isRequestingMonthlyTopBoard = false; OnError(error); });
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
         {
             StatisticName = statsName,
             MaxResultsCount = MAX_RESULTS_COUNT
-        }, OnGetMonthlyLeaderboardAroundPlayer, OnError);
+        }, OnGetMonthlyLeaderboardAroundPlayer, error => { isRequestingMonthlyAroundBoard = false; OnError(error); });
     }
 
     /// <summary>
@@ -210,7 +210,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
         {
             StatisticName = statsName,
             MaxResultsCount = MAX_RESULTS_COUNT
-        }, OnGetAllTopLeaderBoard, OnError);
+        }, OnGetAllTopLeaderBoard, error => { isRequestingAllTopBoard = false; OnError(error); });
     }
 
     /// <summary>
@@ -262,7 +262,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
         {
             StatisticName = statsName,
             MaxResultsCount = MAX_RESULTS_COUNT
-        }, OnGetAllLeaderboardAroundPlayer, OnError);
+        }, OnGetAllLeaderboardAroundPlayer, error => { isRequestingAllAroundBoard = false; OnError(error); });
     }
 
     /// <summary>
@@ -295,8 +295,8 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
     }
 
     /// <summary>
-    /// Shared failure callback for all four requests: it logs the error code, message and details
-    /// and changes no list or flag.
+    /// Shared failure callback for all four requests: it logs the error code, message and details;
+    /// each request lowers its own flag before calling it and leaves its list empty.
     /// </summary>
     private void OnError(PlayFabError error)
     {

@@ -143,8 +143,8 @@ public class MissionControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// This method only hides the cursor: when the mission is in play, locked behind a
-    /// prerequisite, or cleared.
+    /// Hides the cursor when the mission is in play, locked behind a prerequisite, or cleared,
+    /// and shows it otherwise.
     /// </summary>
     void SetQuestCursor()
     {
@@ -163,6 +163,7 @@ public class MissionControl : MonoBehaviour {
             questCursor.SetActive(false);
             return;
         }
+        questCursor.SetActive(true);
     }
 
     [ContextMenu("Detect")]

@@ -44,10 +44,18 @@ public class PlayFabTitleData : SingletonMonoBehaviour<PlayFabTitleData>
 
     private void OnGetTitleData(GetTitleDataResult result)
     {
-        Debug.Log("OnGetTitleData\n" + result.Data[PLAYER_POSITIONS]);
-        sharedPlayerLogOffPosition = JsonUtility.FromJson<SharedPlayerLogOffPosition>(result.Data[PLAYER_POSITIONS]);
+        // A key the title data does not hold yet leaves its object as it was.
+        result.Data.TryGetValue(PLAYER_POSITIONS, out string playerPositions);
+        Debug.Log("OnGetTitleData\n" + playerPositions);
+        if (playerPositions != null)
+        {
+            sharedPlayerLogOffPosition = JsonUtility.FromJson<SharedPlayerLogOffPosition>(playerPositions);
+        }
 
-        titleObjectPosition = JsonUtility.FromJson<TitleObjectPosition>(result.Data[OBJECT_POSITIONS]);
+        if (result.Data.TryGetValue(OBJECT_POSITIONS, out string objectPositions))
+        {
+            titleObjectPosition = JsonUtility.FromJson<TitleObjectPosition>(objectPositions);
+        }
 
         isUpdating = false;
         isReady = true;

@@ -45,9 +45,9 @@ public class TitleMenu : SingletonMonoBehaviour<TitleMenu>
         }
         else
         {
-            // Cancel acts whenever the prompt is hidden, and CloseMenu only toggles the prompt and
-            // the menu list.
-            if (Input.GetButtonDown("Cancel"))
+            // Cancel acts only while the menu list shows, since CloseMenu only toggles the prompt
+            // and the menu list; the credits and the confirm dialog close on their own.
+            if (Input.GetButtonDown("Cancel") && menuButtonObj.activeSelf)
             {
                 //タイトル表示
                 CloseMenu();

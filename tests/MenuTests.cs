@@ -95,6 +95,8 @@ public class MenuTests : GameTest
         s.menu.StartBeginning();
         Assert.True(s.confirmDialog.activeSelf);
         Assert.False(s.menuList.activeSelf);
+        Press("Cancel");
+        Assert.True(s.confirmDialog.activeSelf && !s.prompt.activeSelf);
         s.menu.DeleteConfirmDialog(true);
         Assert.False(s.confirmDialog.activeSelf);
         Assert.DoesNotContain(save, PlayerPrefs.HasKey);

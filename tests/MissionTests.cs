@@ -212,6 +212,8 @@ public class MissionTests : GameTest
         MissionManager.Instance.QuitCurrentMission();
         Assert.Equal(palletStart, m.pallet.transform.position);
         Assert.True(m.pallet.GetComponent<Rigidbody>().isKinematic && !m.goal.activeSelf && !Saved(1, "isPlaying"));
+        Frames();
+        Assert.True(m.cursor.activeSelf);
     }
 
     [Fact]

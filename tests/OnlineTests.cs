@@ -102,12 +102,17 @@ public class OnlineTests : GameTest
     {
         string J(string n, int x) => $"{{\"displayName\":\"{n}\",\"message\":\"hi {n}\",\"position\":{{\"x\":{x},\"y\":0,\"z\":2}},\"rotation\":{{\"x\":0,\"y\":1,\"z\":0,\"w\":0}}}}";
         P.TitleDataPath = Path.GetTempFileName();
-        File.WriteAllText(P.TitleDataPath, $"{{\"ObjectPositions\":{{}},\"PlayerLogoffPositions\":{{\"playerLogoffPosition\":[{J("Ann", 4)},{J("Bob", -6)}]}}}}");
+        File.WriteAllText(P.TitleDataPath, "{\"ObjectPositions\":{}}");
         SignIn("me", "Me");
         GameObject prefab = Engine.Asset("PlayerDamagedForklift");
         Add<PlayerDamagedForklift>(prefab);
         Add<SharedObjectManager>(Obj("SharedObjectManager"), new { playerDamagedPfs = prefab });
         Add<DebugController>(Obj("Debug"));
+        Click("Get\nSharedObj");
+        Assert.True(PlayFabTitleData.Instance.isReady);
+        Assert.Empty(Object.FindObjectsOfType<PlayerDamagedForklift>());
+
+        File.WriteAllText(P.TitleDataPath, $"{{\"ObjectPositions\":{{}},\"PlayerLogoffPositions\":{{\"playerLogoffPosition\":[{J("Ann", 4)},{J("Bob", -6)}]}}}}");
         Click("Get\nTitleData");
         Assert.True(PlayFabTitleData.Instance.isReady);
         Assert.Equal(2, PlayFabTitleData.Instance.sharedPlayerLogOffPosition.playerLogoffPosition.Length);
@@ -230,12 +235,15 @@ public class OnlineTests : GameTest
         PlayFabPlayerData.Instance.UpdateUserLogOffData();
         PlayFabTitleData.Instance.GetAllTitleData();
         b.GetMonthlyTopLeaderboard("MonthlyScore");
+        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
+        b.GetAllTopLeaderboard("AllScore");
+        b.GetAllTopLeaderboardAroundPlayer("AllScore");
         Frames();
 
-        Assert.Equal(new[] { "UpdatePlayerStatistics", "UpdateUserData", "GetTitleData", "GetLeaderboard" }, P.Calls);
-        Assert.Equal(4, Engine.Log.Count(l => l.message.StartsWith("Got an error PlayFab : NotAuthenticated")));
+        Assert.Equal(new[] { "UpdatePlayerStatistics", "UpdateUserData", "GetTitleData", "GetLeaderboard", "GetLeaderboardAroundPlayer", "GetLeaderboard", "GetLeaderboardAroundPlayer" }, P.Calls);
+        Assert.Equal(7, Engine.Log.Count(l => l.message.StartsWith("Got an error PlayFab : NotAuthenticated")));
         Assert.False(PlayFabStatsManager.Instance.isUpdating || PlayFabPlayerData.Instance.isUpdating || PlayFabTitleData.Instance.isUpdating);
         Assert.False(PlayFabTitleData.Instance.isReady);
-        Assert.True(b.isRequestingMonthlyTopBoard);
+        Assert.False(b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard);
     }
 }
