@@ -22,6 +22,7 @@ public class AiForkliftControl : MonoBehaviour
 
     private void FixedUpdate()
     {
+        currentSpeed = rb.velocity.magnitude;
         ApplyDownForce();
         ApplyMotorAndSteering();
     }

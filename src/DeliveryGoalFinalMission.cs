@@ -116,6 +116,7 @@ public class DeliveryGoalFinalMission : MonoBehaviour
         Destroy(androidObj);
 
         Time.timeScale = 1.0f;
+        Time.fixedDeltaTime *= 4.0f;
 
         yield return new WaitForSeconds(1.0f);
         SingletonMonoBehaviour<PlayerManager>.Instance.GetComponent<ForkliftCarControl>().forceMotor = 0.0f;

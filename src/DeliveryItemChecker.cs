@@ -21,7 +21,7 @@ public class DeliveryItemChecker : MonoBehaviour
 
     public void SetCheckEnable(ObscuredBool value)
     {
-        if (!value) { isEnable = false; return; }
+        if (!value) { StopAllCoroutines(); isEnable = false; return; }
         StartCoroutine(SetCheckEnableRoutine(value));
     }
     private IEnumerator SetCheckEnableRoutine(ObscuredBool value)

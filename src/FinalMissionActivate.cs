@@ -96,6 +96,7 @@ public class FinalMissionActivate : SingletonMonoBehaviour<FinalMissionActivate>
         SingletonMonoBehaviour<ScreenFadeCanvas>.Instance.FadeIn(1.0f);
         yield return new WaitForSeconds(1.0f);
         ObscuredPrefs.SetBool("FinalMissionOpenFirstTime", false);
+        isActivateFirstTime = false;
 
         GeneralGameManager.isLockControl = false;
     }

@@ -59,6 +59,7 @@ public class ForkliftJump : MonoBehaviour
     private void Jump()
     {
         rb.AddForce(transform.up * jumpPower, ForceMode.VelocityChange);
+        forkliftFuel.ConsumeFuel(jumpFuel);
         SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot(jumpSound);
         StartCoroutine(CoolTimeRoutine());
         StartCoroutine(JumpFlagRoutine());

@@ -17,8 +17,8 @@ public class HellHole : MonoBehaviour
     {
         foreach (Rigidbody rb in other.GetComponentsInChildren<Rigidbody>())
         {
-            rb.velocity = Vector3.up;
-            rb.angularVelocity = Vector3.up;
+            rb.velocity = Vector3.zero;
+            rb.angularVelocity = Vector3.zero;
         }
 
         yield return null;

@@ -279,7 +279,7 @@ public class ForkliftTests : GameTest
         p.transform.position = new Vector3(3f, -40f, 3f);
         rb.velocity = new Vector3(0f, -30f, 0f);
         Add<HellHole>(Obj("HellHole")).gameObject.SendMessage("OnTriggerEnter", p.GetComponent<Collider>());
-        Assert.Equal(Vector3.up, rb.velocity);
+        Assert.Equal(Vector3.zero, rb.velocity);
         Frames(1);
         Near(new Vector3(10f, 0f, 5f), p.transform.position);
     }
