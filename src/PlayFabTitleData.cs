@@ -46,13 +46,14 @@ public class PlayFabTitleData : SingletonMonoBehaviour<PlayFabTitleData>
     {
         // A key the title data does not hold yet leaves its object as it was.
         result.Data.TryGetValue(PLAYER_POSITIONS, out string playerPositions);
+        result.Data.TryGetValue(OBJECT_POSITIONS, out string objectPositions);
         Debug.Log("OnGetTitleData\n" + playerPositions);
         if (playerPositions != null)
         {
             sharedPlayerLogOffPosition = JsonUtility.FromJson<SharedPlayerLogOffPosition>(playerPositions);
         }
 
-        if (result.Data.TryGetValue(OBJECT_POSITIONS, out string objectPositions))
+        if (objectPositions != null)
         {
             titleObjectPosition = JsonUtility.FromJson<TitleObjectPosition>(objectPositions);
         }

@@ -33,6 +33,17 @@ public class OnlineTests : GameTest
 
     static void Click(string button) { GUI.Click(button); Frames(); }
 
+    /// <summary>The four board requests: monthly and all-time, top and around the player.</summary>
+    static void RequestBoards(LeaderBoardManager b)
+    {
+        b.GetMonthlyTopLeaderboard("MonthlyScore");
+        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
+        b.GetAllTopLeaderboard("AllScore");
+        b.GetAllTopLeaderboardAroundPlayer("AllScore");
+    }
+
+    static bool Requesting(LeaderBoardManager b) { return b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard; }
+
     [Fact]
     public void J38_SignInCreatesTheAccountAndSetsTheDisplayName()
     {
@@ -83,10 +94,7 @@ public class OnlineTests : GameTest
             PlayFabStatsManager.Instance.UpdatePlayerStats(all, "AllScore");
         }
         var b = Add<LeaderBoardManager>(Obj("LeaderBoardManager"));
-        b.GetMonthlyTopLeaderboard("MonthlyScore");
-        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
-        b.GetAllTopLeaderboard("AllScore");
-        b.GetAllTopLeaderboardAroundPlayer("AllScore");
+        RequestBoards(b);
 
         string Rows(List<LeaderBoardManager.LeaderboardItem> l) =>
             string.Join(" ", l.Select(r => r.rank + r.name + r.value + (r.isMe ? "*" : "")));
@@ -94,7 +102,7 @@ public class OnlineTests : GameTest
         Assert.Equal("1Me800* 2Cid500 4Ann1200", Rows(b.monthlyAroundLeaderboardItems));
         Assert.Equal("1Ann300 2Me100* 4Cid900", Rows(b.allTopLeaderboardItems));
         Assert.Equal("1Ann300 2Me100* 4Cid900", Rows(b.allAroundLeaderboardItems));
-        Assert.False(b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard);
+        Assert.False(Requesting(b));
     }
 
     [Fact]
@@ -200,15 +208,12 @@ public class OnlineTests : GameTest
         PlayFabStatsManager.Instance.UpdatePlayerStats(5, "MonthlyScore");
         PlayFabPlayerData.Instance.UpdateUserLogOffData();
         PlayFabTitleData.Instance.GetAllTitleData();
-        b.GetMonthlyTopLeaderboard("MonthlyScore");
-        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
-        b.GetAllTopLeaderboard("AllScore");
-        b.GetAllTopLeaderboardAroundPlayer("AllScore");
+        RequestBoards(b);
         Frames(2);
 
         Assert.Empty(P.Calls);
         Assert.Equal(new[] { old }, b.monthlyTopLeaderboardItems);
-        Assert.False(b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard);
+        Assert.False(Requesting(b));
         Assert.False(PlayFabStatsManager.Instance.isUpdating || PlayFabPlayerData.Instance.isUpdating || PlayFabTitleData.Instance.isUpdating);
     }
 
@@ -234,16 +239,13 @@ public class OnlineTests : GameTest
         P.Calls.Clear();
         PlayFabPlayerData.Instance.UpdateUserLogOffData();
         PlayFabTitleData.Instance.GetAllTitleData();
-        b.GetMonthlyTopLeaderboard("MonthlyScore");
-        b.GetMonthlyLeaderboardAroundPlayer("MonthlyScore");
-        b.GetAllTopLeaderboard("AllScore");
-        b.GetAllTopLeaderboardAroundPlayer("AllScore");
+        RequestBoards(b);
         Frames();
 
         Assert.Equal(new[] { "UpdatePlayerStatistics", "UpdateUserData", "GetTitleData", "GetLeaderboard", "GetLeaderboardAroundPlayer", "GetLeaderboard", "GetLeaderboardAroundPlayer" }, P.Calls);
         Assert.Equal(7, Engine.Log.Count(l => l.message.StartsWith("Got an error PlayFab : NotAuthenticated")));
         Assert.False(PlayFabStatsManager.Instance.isUpdating || PlayFabPlayerData.Instance.isUpdating || PlayFabTitleData.Instance.isUpdating);
         Assert.False(PlayFabTitleData.Instance.isReady);
-        Assert.False(b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard);
+        Assert.False(Requesting(b));
     }
 }
