@@ -52,7 +52,7 @@ public class AiForkliftControl : MonoBehaviour
 
     private void ApplyDownForce()
     {
-        rb.AddForce(Vector3.up * -(float)currentSpeed * (float)downForceMlp, ForceMode.Acceleration);
+        rb.AddForce(Vector3.up * -currentSpeed * downForceMlp, ForceMode.Acceleration);
     }
 
     public void ApplyLocalPositionToVisuals(WheelCollider collider)

@@ -57,8 +57,8 @@ public class ForkControl : MonoBehaviour
 
     private void MoveFork(bool isUp)
     {
-        float spd = isUp ? -(float)speed * Time.deltaTime : (float)speed * Time.deltaTime;
-        float moveValue = Mathf.Clamp(forkJoint.targetPosition.y + spd, (float)minPosLimit, (float)maxPosLimit);
+        float spd = isUp ? -speed * Time.deltaTime : speed * Time.deltaTime;
+        float moveValue = Mathf.Clamp(forkJoint.targetPosition.y + spd, minPosLimit, maxPosLimit);
         forkJoint.targetPosition = Vector3.up * moveValue;
     }
 }

@@ -51,8 +51,8 @@ public class ForkliftCarControl : MonoBehaviour
     private void ApplyMotorAndSteering()
     {
         var gasInput = Input.GetAxis("Gas");
-        motor = (float)maxMotorTorque * gasInput;
-        if ((float)forceMotor != 0f)
+        motor = maxMotorTorque * gasInput;
+        if (forceMotor != 0f)
         {
             motor = forceMotor;
         }
@@ -63,13 +63,13 @@ public class ForkliftCarControl : MonoBehaviour
         }
 
         //車体が前進している状態
-        if (!(bool)isBackward)
+        if (!isBackward)
         {
             //アクセル踏んでいるとき
             if (gasInput > 0)
             {
                 //かつ最高速度を超えた場合はアクセルを踏んでいてもモーターパワーを0にする
-                if ((float)currentSpeed > (float)maxForwardVelocity)
+                if (currentSpeed > maxForwardVelocity)
                 {
                     motor = 0f;
                 }
@@ -78,7 +78,7 @@ public class ForkliftCarControl : MonoBehaviour
             else
             {
                 //減速させたい場合は踏んだ時より弱いパワーを適用する
-                motor = (float)motor * (float)brakeMlp;
+                motor = motor * brakeMlp;
             }
             //車体は後退している状態
         }
@@ -87,21 +87,21 @@ public class ForkliftCarControl : MonoBehaviour
             //アクセルを踏んでいるときはアクセルを踏んだ時より弱いパワーを適用する
             if (gasInput > 0)
             {
-                motor = (float)motor * (float)brakeMlp;
+                motor = motor * brakeMlp;
             }
             //アクセルを踏んでいないとき
             else
             {
                 //かつ最高速度を超えた時はモーターパワーを0にする
-                if ((float)currentSpeed > (float)maxBackwardVelocity)
+                if (currentSpeed > maxBackwardVelocity)
                 {
                     motor = 0f;
                 }
             }
         }
         float speedSteeringMlp = 0.3f;
-        float steeringMlp = Mathf.Lerp(1, speedSteeringMlp, Mathf.InverseLerp(3, 7, (float)currentSpeed));
-        float steering = (float)maxSteeringAngle * -Input.GetAxis("Horizontal") * steeringMlp;
+        float steeringMlp = Mathf.Lerp(1, speedSteeringMlp, Mathf.InverseLerp(3, 7, currentSpeed));
+        float steering = maxSteeringAngle * -Input.GetAxis("Horizontal") * steeringMlp;
 
         if (!GeneralGameManager.IsControlEnable())
         {
@@ -131,7 +131,7 @@ public class ForkliftCarControl : MonoBehaviour
     {
         var brake = Input.GetAxis("Brake") * BRAKE_POWER;
         //駐車ブレーキ
-        if ((bool)isParnamentBrakeEnable)
+        if (isParnamentBrakeEnable)
         {
             brake = BRAKE_POWER;
         }
@@ -151,7 +151,7 @@ public class ForkliftCarControl : MonoBehaviour
 
     private void ApplyDownForce()
     {
-        rb.AddForce(Vector3.up * -(float)currentSpeed * (float)downForceMlp, ForceMode.Acceleration);
+        rb.AddForce(Vector3.up * -currentSpeed * downForceMlp, ForceMode.Acceleration);
     }
 
     public void ApplyLocalPositionToVisuals(WheelCollider collider)

@@ -47,8 +47,8 @@ public class ForkliftCustomizer : MonoBehaviour
 
     private void ApplyTankStatus()
     {
-        tankMeshRenderer.material = (bool)isPowerUpTank ? redTankMat : normalTankMat;
-        if ((bool)isPowerUpTank)
+        tankMeshRenderer.material = isPowerUpTank ? redTankMat : normalTankMat;
+        if (isPowerUpTank)
         {
             forkliftCarControl.SetMaxForwardVelocity(this.poweredTankMaxSpeed);
         }
@@ -65,9 +65,9 @@ public class ForkliftCustomizer : MonoBehaviour
     {
         for (int i = 0; i < this.wheelRenderers.Length; i++)
         {
-            wheelRenderers[i].material = (bool)isPowerUpJump ? redWheelMat : normalWheelMat;
+            wheelRenderers[i].material = isPowerUpJump ? redWheelMat : normalWheelMat;
         }
-        if ((bool)isPowerUpJump)
+        if (isPowerUpJump)
         {
             forkliftJump.SetJumpPower(this.poweredJumpPower);
         }

@@ -6,7 +6,6 @@
  * the player's own row and lowers the flag. Which board is read depends only on the statistic name
  * the caller passes.
  */
-using CodeStage.AntiCheat.ObscuredTypes;
 using PlayFab;
 using PlayFab.ClientModels;
 using System.Collections.Generic;
@@ -79,7 +78,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
     {
         // With no session ticket the method returns before touching the list or flag, so earlier
         // results stay in place.
-        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals((ObscuredString)""))
+        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals(""))
         {
             return;
         }
@@ -125,7 +124,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
             {
                 // Marks the row whose PlayFabId matches the id held by PlayFabManager; only kept
                 // rows are checked.
-                item.isMe = result.Leaderboard[i].PlayFabId.Equals((string)SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
+                item.isMe = result.Leaderboard[i].PlayFabId.Equals(SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
 
                 monthlyTopLeaderboardItems.Add(item);
             }
@@ -141,7 +140,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
     /// <param name="statsName"></param>
     public void GetMonthlyLeaderboardAroundPlayer(string statsName)
     {
-        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals((ObscuredString)""))
+        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals(""))
         {
             return;
         }
@@ -180,7 +179,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
 
             if (item.value != 0)
             {
-                item.isMe = result.Leaderboard[i].PlayFabId.Equals((string)SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
+                item.isMe = result.Leaderboard[i].PlayFabId.Equals(SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
 
                 monthlyAroundLeaderboardItems.Add(item);
             }
@@ -195,7 +194,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
     /// </summary>
     public void GetAllTopLeaderboard(string statsName)
     {
-        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals((ObscuredString)""))
+        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals(""))
         {
             return;
         }
@@ -232,7 +231,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
 
             if (item.value != 0)
             {
-                item.isMe = result.Leaderboard[i].PlayFabId.Equals((string)SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
+                item.isMe = result.Leaderboard[i].PlayFabId.Equals(SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
 
                 allTopLeaderboardItems.Add(item);
             }
@@ -247,7 +246,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
     /// </summary>
     public void GetAllTopLeaderboardAroundPlayer(string statsName)
     {
-        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals((ObscuredString)""))
+        if (SingletonMonoBehaviour<PlayFabManager>.Instance.sessionTicket.Equals(""))
         {
             return;
         }
@@ -284,7 +283,7 @@ public class LeaderBoardManager : SingletonMonoBehaviour<LeaderBoardManager>
 
             if (item.value != 0)
             {
-                item.isMe = result.Leaderboard[i].PlayFabId.Equals((string)SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
+                item.isMe = result.Leaderboard[i].PlayFabId.Equals(SingletonMonoBehaviour<PlayFabManager>.Instance.playfabID);
 
                 allAroundLeaderboardItems.Add(item);
             }

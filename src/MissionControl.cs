@@ -136,7 +136,7 @@ public class MissionControl : MonoBehaviour {
         if(isFailed) return;
         // A zero or negative exit timer fails the mission once, because MissionFailedRoutine sets
         // isFailed before its first yield and only StartMission clears it.
-        if ((float)deliveryItem.exitTimeRemain <= 0f)
+        if (deliveryItem.exitTimeRemain <= 0f)
         {
             MissionFailed();
         }

@@ -106,8 +106,8 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
         missionStateList[missionNum].isPlaying = isPlaying;
 
         //保存
-        ObscuredPrefs.SetBool(GetMissionClearedPrefName((int)missionNum), isCleared);
-        ObscuredPrefs.SetBool(GetMissionPlayingPrefName((int)missionNum), isPlaying);
+        ObscuredPrefs.SetBool(GetMissionClearedPrefName(missionNum), isCleared);
+        ObscuredPrefs.SetBool(GetMissionPlayingPrefName(missionNum), isPlaying);
         PlayerPrefs.Save();
     }
 
