@@ -165,7 +165,6 @@ public class ForkliftCarControl : MonoBehaviour
         Vector3 position;
         Quaternion rotation;
         collider.GetWorldPose(out position, out rotation);
-        var wheelEulerAngles = visualWheel.transform.rotation.eulerAngles - rotation.eulerAngles;
 
         visualWheel.transform.position = position;
         visualWheel.transform.rotation = rotation;

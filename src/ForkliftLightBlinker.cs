@@ -35,13 +35,11 @@ public class ForkliftLightBlinker : MonoBehaviour
 
     private IEnumerator BlinkRoutine()
     {
-        float elapsedTime = 0.0f;
         float interval = 0.08f;
 
         while (true)
         {
-            elapsedTime += interval;
-            intencity = intencity == 0.0f ? 1.5f : 0.0f;
+            intencity = intencity == 0.0f ? defaultIntencity : 0.0f;
             yield return new WaitForSeconds(interval);
         }
     }

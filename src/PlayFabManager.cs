@@ -47,7 +47,7 @@ public class PlayFabManager : SingletonMonoBehaviour<PlayFabManager>
         LoginWithCustomIDRequest request = new LoginWithCustomIDRequest()
         {
             TitleId = PlayFabSettings.TitleId,
-            CustomId = PlatformManager.instance.playerID.ToString(),
+            CustomId = PlatformManager.instance.playerID,
             CreateAccount = true
         };
         PlayFabClientAPI.LoginWithCustomID(request, OnLoginOrRegisterResult, OnError);
