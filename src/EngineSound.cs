@@ -43,12 +43,12 @@ public class EngineSound : MonoBehaviour
 
     private void Update()
     {
-        float tmp = 0.0f;
+        float rpmSum = 0.0f;
         for (int i = 0; i < wheels.Length; i++)
         {
-            tmp += wheels[i].rpm;
+            rpmSum += wheels[i].rpm;
         }
-        rawRpm = Mathf.Abs(tmp) / wheels.Length;
+        rawRpm = Mathf.Abs(rpmSum) / wheels.Length;
         rpm = Mathf.Lerp(rpm, rawRpm, 0.1f);
         rpmRate = Mathf.InverseLerp(0.0f, maxRpm, rpm);
         audioSource.pitch = Mathf.Lerp(minPitch, maxPitch, rpmRate);

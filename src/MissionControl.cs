@@ -510,7 +510,7 @@ public class MissionControl : MonoBehaviour {
     void LoadState()
     {
         isCleared = MissionManager.Instance.IsCleared(missionNum);
-        isPlaying = MissionManager.Instance.isPlaying(missionNum);
+        isPlaying = MissionManager.Instance.IsPlaying(missionNum);
         if (needClearMissionNum == 0)
         {
             isEnableStartByTrigger = true;

@@ -143,7 +143,7 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager> {
         return missionStateList[missionNum].isCleared;
     }
 
-    public ObscuredBool isPlaying(ObscuredInt missionNum)
+    public ObscuredBool IsPlaying(ObscuredInt missionNum)
     {
         return missionStateList[missionNum].isPlaying;
     }

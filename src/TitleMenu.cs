@@ -148,8 +148,8 @@ public class TitleMenu : SingletonMonoBehaviour<TitleMenu>
         SoundManager.Instance.PlayConfirmSound();
         menuButtonObj.SetActive(false);
         // FactoryInside is used only if the key reads as missing.
-        string levelChallengePos = CodeStage.AntiCheat.Storage.ObscuredPrefs.GetString("PlayerStartScene_", "FactoryInside");
-        SingletonMonoBehaviour<GeneralGameManager>.Instance.LoadScene(levelChallengePos);
+        string savedSceneName = CodeStage.AntiCheat.Storage.ObscuredPrefs.GetString("PlayerStartScene_", "FactoryInside");
+        SingletonMonoBehaviour<GeneralGameManager>.Instance.LoadScene(savedSceneName);
     }
 
     public void OpenCredits()
