@@ -3,7 +3,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 public class DeliveryItem : MonoBehaviour
 {
-    [HeaderAttribute("Status")]
+    [Header("Status")]
     public ObscuredFloat exitTimeRemain = 2.0f;
     public ObscuredBool isKeepItem;
     [SerializeField] private float playerDistance = 0.0f;
