@@ -90,7 +90,7 @@ public class ForkliftTests : GameTest
     static void Near(Vector3 e, Vector3 a) { Assert.True((e - a).magnitude < 1e-3f, e + " != " + a); }
 
     [Fact]
-    public void J10_GasSteeringAndBrakeDriveTheWheels()
+    public void GasSteeringAndBrakeDriveTheWheels()
     {
         Build();
         Input.SetAxis("Horizontal", 0.5f);
@@ -106,7 +106,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J10_SpeedLimitsGasWhileRollingBackAndTheParkingBrake()
+    public void SpeedLimitsGasWhileRollingBackAndTheParkingBrake()
     {
         Build();
         Assert.Equal(300f, Motor(1f, 4f));
@@ -126,7 +126,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J11_RiseAndFallMoveTheForkWithinItsLimits()
+    public void RiseAndFallMoveTheForkWithinItsLimits()
     {
         Build();
         Input.HoldButton("Rise", true);
@@ -151,7 +151,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J12_JumpWhenGroundedWaitTheCoolTimeAndLand()
+    public void JumpWhenGroundedWaitTheCoolTimeAndLand()
     {
         Build();
         var road = Add<BoxCollider>(Obj("Road"));
@@ -173,7 +173,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J12_NoJumpWhilePausedOrLocked()
+    public void NoJumpWhilePausedOrLocked()
     {
         Build();
         Ground(Add<BoxCollider>(Obj("Road")));
@@ -188,7 +188,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J13_FuelBurnsIdlingAndByMotorRefillsAndIsSaved()
+    public void FuelBurnsIdlingAndByMotorRefillsAndIsSaved()
     {
         Build();
         float f = F;
@@ -209,7 +209,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J13_FuelStaysWithinTheTank()
+    public void FuelStaysWithinTheTank()
     {
         Build();
         fuel.RefillFuel(6000f);
@@ -221,7 +221,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J14_PowerUpsChangeTheForkliftAndAreRestoredAtTheNextStart()
+    public void PowerUpsChangeTheForkliftAndAreRestoredAtTheNextStart()
     {
         Build();
         Assert.Same(normal, tank.sharedMaterial);
@@ -241,7 +241,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J15_SwitchCamCyclesTheForkCamerasBackToTheDefault()
+    public void SwitchCamCyclesTheForkCamerasBackToTheDefault()
     {
         Build();
         Press("SwitchCam");
@@ -258,7 +258,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J16_ReviveMovesTheForkliftToTheFarthestFreeSpotButNotWhileTalking()
+    public void ReviveMovesTheForkliftToTheFarthestFreeSpotButNotWhileTalking()
     {
         Build();
         Physics.Raycaster = (ray, d, m) => ray.direction.x < -0.5f ? (RaycastHit?)null : new RaycastHit { point = ray.GetPoint(0.5f), distance = 0.5f };
@@ -273,7 +273,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J17_TheHellHolePutsThePlayerBackAtStartPosition0()
+    public void TheHellHolePutsThePlayerBackAtStartPosition0()
     {
         Build();
         p.transform.position = new Vector3(3f, -40f, 3f);
@@ -285,7 +285,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J18_TheSavedPositionIsRestoredOnceOnContinueThenTheEntryPointIsUsedAndSaved()
+    public void TheSavedPositionIsRestoredOnceOnContinueThenTheEntryPointIsUsedAndSaved()
     {
         ObscuredPrefs.SetString("PlayerStartScene_", "FactoryInside");
         ObscuredPrefs.SetVector3("PlayerStartPos_", new Vector3(3f, 0f, 7f));
@@ -310,7 +310,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J19_TheSceneExitFadesOutAndLoadsTheNextSceneAtItsEntryPoint()
+    public void TheSceneExitFadesOutAndLoadsTheNextSceneAtItsEntryPoint()
     {
         Build();
         Engine.SceneBuilders["Warehouse"] = Engine.SceneBuilders["FactoryInside"];
@@ -325,7 +325,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J19_DuringAMissionTheExitShowsItsDialogAndCloseDialogClosesIt()
+    public void DuringAMissionTheExitShowsItsDialogAndCloseDialogClosesIt()
     {
         Build();
         var mission = Add<MissionControl>(Obj("Mission"));
@@ -344,7 +344,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J20_EnginePitchBrakeAndSlipSoundsBySurface()
+    public void EnginePitchBrakeAndSlipSoundsBySurface()
     {
         Build();
         Assert.Equal(0.65f, engine.pitch, 3);
@@ -374,7 +374,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J20_CollisionSoundOnceParticleAtTheContactAndTheBlinkerWhileItsNpcTalks()
+    public void CollisionSoundOnceParticleAtTheContactAndTheBlinkerWhileItsNpcTalks()
     {
         Build();
         GameObject crate = Obj("Crate");
@@ -406,7 +406,7 @@ public class ForkliftTests : GameTest
     }
 
     [Fact]
-    public void J21_OtherVehiclesDriveAndTheDeliveredCarDrivesOffAndHides()
+    public void OtherVehiclesDriveAndTheDeliveredCarDrivesOffAndHides()
     {
         Build();
         GameObject ai = Obj("AiForklift");

@@ -57,7 +57,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J2_NewGamePlaysThePrologueInTheLanguageThenFactoryInside()
+    public void NewGamePlaysThePrologueInTheLanguageThenFactoryInside()
     {
         TitleScene s = Title(SystemLanguage.Japanese);
         Press("Jump");
@@ -84,7 +84,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J3_NewGameOverASaveWipesItOnYesAndPlaysThePrologue()
+    public void NewGameOverASaveWipesItOnYesAndPlaysThePrologue()
     {
         string[] save = { "Mission001_Cleared", "Mission016_isPlaying", "FoundArchiveNum_1", "PlayerStartPos_", "PlayerStartAngle_",
             "PlayerStartScene_", "PowerUpJump", "PowerUpTank", "WindcityFirstTime", "FinalMissionOpenFirstTime", "IsClearTrueEnd_" };
@@ -105,7 +105,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J4_EachContinueOfARunRestoresTheSavedSpotAndANewGameOverItStartsAtEntry0()
+    public void EachContinueOfARunRestoresTheSavedSpotAndANewGameOverItStartsAtEntry0()
     {
         var g = new GameScene { title = Title() };
         SceneExit exit = null;
@@ -159,7 +159,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J5_CreditsShowAndCloseOnAKey()
+    public void CreditsShowAndCloseOnAKey()
     {
         TitleScene s = Title();
         Press("Jump");
@@ -173,7 +173,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J6_QuitQuitsTheApplication()
+    public void QuitQuitsTheApplication()
     {
         Title();
         Press("Jump");
@@ -182,7 +182,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J7_TheLanguageFollowsTheSystemThenTheToggleAndIsSaved()
+    public void TheLanguageFollowsTheSystemThenTheToggleAndIsSaved()
     {
         TitleScene s = Title(SystemLanguage.Japanese);
         GameObject sign = Obj("Sign");
@@ -209,7 +209,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J8_SettingsApplySaveCloseAndComeBackAtTheNextStart()
+    public void SettingsApplySaveCloseAndComeBackAtTheNextStart()
     {
         GameScene g = GameScene.Load();
         TitleScene s = g.title;
@@ -245,7 +245,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J8_SettingsSavedAtTheTitleAfterBackToTitleApplyAtTheNextSceneLoad()
+    public void SettingsSavedAtTheTitleAfterBackToTitleApplyAtTheNextSceneLoad()
     {
         GameScene g = GameScene.Load();
         TitleScene s = g.title;
@@ -265,7 +265,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J9_HelpHidesThePauseCanvasAndAKeyClosesItAfterASecond()
+    public void HelpHidesThePauseCanvasAndAKeyClosesItAfterASecond()
     {
         GameScene g = GameScene.Load();
         Frames(2);

@@ -119,7 +119,7 @@ public class MissionTests : GameTest
     static bool Saved(int num, string flag) { return ObscuredPrefs.GetBool(string.Format("Mission{0:000}_{1}", num, flag)); }
 
     [Fact]
-    public void J22_TheTriggerStartsTheMissionWithItsTalkInTheCurrentLanguage()
+    public void TheTriggerStartsTheMissionWithItsTalkInTheCurrentLanguage()
     {
         Load();
         Talk("a", "b");
@@ -153,7 +153,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J23_TheLoadRestingAtTheGoalClearsTheMissionAndStartsTheNext()
+    public void TheLoadRestingAtTheGoalClearsTheMissionAndStartsTheNext()
     {
         Load();
         Talk("end");
@@ -184,7 +184,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J24_TheLoadOffItsPalletFailsTheMissionAndRetryOrQuitFollow()
+    public void TheLoadOffItsPalletFailsTheMissionAndRetryOrQuitFollow()
     {
         Load();
         M m = Mission(1);
@@ -217,7 +217,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J25_TheMissionMenusSetTimeAndCursorAndAbortQuitsTheMission()
+    public void TheMissionMenusSetTimeAndCursorAndAbortQuitsTheMission()
     {
         Load();
         M m = Mission(1);
@@ -247,7 +247,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J26_SavedMissionsResumeOrShowAtTheirGoalAndUnlockTheNext()
+    public void SavedMissionsResumeOrShowAtTheirGoalAndUnlockTheNext()
     {
         ObscuredPrefs.SetBool("Mission001_isPlaying", true);
         ObscuredPrefs.SetBool("Mission002_Cleared", true);
@@ -268,7 +268,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J27_MissionEventsFadePowerUpAndDeclineAborts()
+    public void MissionEventsFadePowerUpAndDeclineAborts()
     {
         Load();
         var car = Add<ForkliftCarControl>(s.player);
@@ -330,7 +330,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J28_AllMissionsAndNotesOpenTheFinalMissionAndTheElevatorRides()
+    public void AllMissionsAndNotesOpenTheFinalMissionAndTheElevatorRides()
     {
         SaveProgress(0, 0);
         Load();
@@ -366,7 +366,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void J29_TheAndroidAtTheFinalGoalPlaysTheEndingAndSavesTheTrueEnd()
+    public void TheAndroidAtTheFinalGoalPlaysTheEndingAndSavesTheTrueEnd()
     {
         Load();
         Add<ForkliftCarControl>(s.player);

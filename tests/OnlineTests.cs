@@ -45,7 +45,7 @@ public class OnlineTests : GameTest
     static bool Requesting(LeaderBoardManager b) { return b.isRequestingMonthlyTopBoard || b.isRequestingMonthlyAroundBoard || b.isRequestingAllTopBoard || b.isRequestingAllAroundBoard; }
 
     [Fact]
-    public void J38_SignInCreatesTheAccountAndSetsTheDisplayName()
+    public void SignInCreatesTheAccountAndSetsTheDisplayName()
     {
         TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
         PlatformManager.instance.enableDebug = true;
@@ -65,7 +65,7 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
-    public void J39_TheDebugButtonStoresTheLogOffTimeAndPosition()
+    public void TheDebugButtonStoresTheLogOffTimeAndPosition()
     {
         GameScene s = GameScene.Load();
         Add<DebugController>(Obj("Debug"));
@@ -85,7 +85,7 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
-    public void J40_TheFourBoardsShowTheStoredScores()
+    public void TheFourBoardsShowTheStoredScores()
     {
         foreach (var (id, name, month, all) in new[] { ("a", "Ann", -1200, 300), ("b", "Bob", 0, 0), ("c", "Cid", 500, -900), ("d", "Me", 800, 100) })
         {
@@ -106,7 +106,7 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
-    public void J41_SharedObjectsPlaceOneDamagedForkliftPerLoggedOffPlayer()
+    public void SharedObjectsPlaceOneDamagedForkliftPerLoggedOffPlayer()
     {
         string J(string n, int x) => $"{{\"displayName\":\"{n}\",\"message\":\"hi {n}\",\"position\":{{\"x\":{x},\"y\":0,\"z\":2}},\"rotation\":{{\"x\":0,\"y\":1,\"z\":0,\"w\":0}}}}";
         P.TitleDataPath = Path.GetTempFileName();
@@ -133,7 +133,7 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
-    public void J42_SteamGivesTheIdentityStoresTheAchievementPausesAndRefusesTheLicence()
+    public void SteamGivesTheIdentityStoresTheAchievementPausesAndRefusesTheLicence()
     {
         GameScene s = GameScene.Load();
         PlatformManager.instance.platformType = PlatformManager.PlatformType.Steam;
@@ -170,7 +170,7 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
-    public void J43_TheDebugButtonsSaveTheirChangesAndTheLabelsShowTheAxes()
+    public void TheDebugButtonsSaveTheirChangesAndTheLabelsShowTheAxes()
     {
         GameScene s = GameScene.Load();
         Material red = new Material("Red"), plain = new Material("Plain");

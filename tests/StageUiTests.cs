@@ -29,7 +29,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J30_APickedUpNoteIsSavedListedShownUntilAKeyAndTheLastOpensTheFinalMission()
+    public void APickedUpNoteIsSavedListedShownUntilAKeyAndTheLastOpensTheFinalMission()
     {
         // Note 1 and the missions but the last found before; note 0 counts always.
         ObscuredPrefs.SetBool("FoundArchiveNum_1", true);
@@ -64,7 +64,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J31_TheListStopsTimeShowsANoteAndGoesBackOnAKeyThenCancelCloses()
+    public void TheListStopsTimeShowsANoteAndGoesBackOnAKeyThenCancelCloses()
     {
         GameScene s = GameScene.Load();
         var open = Add<OpenArchiveListButton>(Obj("ArchiveButton", s.pauseCanvas));
@@ -96,7 +96,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J32_PauseTogglesThePauseMenuAlsoOnFocusLossAndAnUnpluggedJoystick()
+    public void PauseTogglesThePauseMenuAlsoOnFocusLossAndAnUnpluggedJoystick()
     {
         GameScene s = GameScene.Load();
         Frames(2);
@@ -130,7 +130,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J32_MissionButtonsContinueRetryAndAbort()
+    public void MissionButtonsContinueRetryAndAbort()
     {
         GameScene s = GameScene.Load();
         MissionControl mission = Mission(s.startPositions[1]);
@@ -159,7 +159,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J32_PauseIsRefusedDuringMenusTalkLoadingFadesAndEvents()
+    public void PauseIsRefusedDuringMenusTalkLoadingFadesAndEvents()
     {
         GameScene s = GameScene.Load();
         Frames(2);
@@ -190,7 +190,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J33_BackToTitleSavesThePositionAndLoadsTitle()
+    public void BackToTitleSavesThePositionAndLoadsTitle()
     {
         GameScene s = GameScene.Load();
         Frames(2);
@@ -206,7 +206,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J34_FullMapTogglesAndTheIconsFollowAndScale()
+    public void FullMapTogglesAndTheIconsFollowAndScale()
     {
         GameScene s = GameScene.Load();
         MapManager.Instance.iconSizeMlpInFullMap = 2f;
@@ -238,7 +238,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J35_TheWindCityTourPlaysOnceAndIsSavedAsSeen()
+    public void TheWindCityTourPlaysOnceAndIsSavedAsSeen()
     {
         GameScene s = GameScene.Load();
         GameObject canvas = Obj("LogoCanvas"), tour = Obj("WindCityOverview");
@@ -269,7 +269,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J36_CursorLockFirstItemSelectionAndClosingPanels()
+    public void CursorLockFirstItemSelectionAndClosingPanels()
     {
         GameScene.Load();
         GameObject menu = Obj("Menu"), follower0 = Obj("Follower0"), onStart = Obj("Panel");
@@ -302,7 +302,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J37_OnePlatformManagerIsKeptWithOnlyItsPlatformsRigAndContent()
+    public void OnePlatformManagerIsKeptWithOnlyItsPlatformsRigAndContent()
     {
         Add<PlatformManager>(Obj("PlatformManager"), new { platformType = Platform.PS4, enableDebug = true });
         Add<PlatformManager>(Obj("PlatformManager"), new { platformType = Platform.Steam });
@@ -326,7 +326,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J44_PauseVehicleFreezesTheBodyAndRestoresItsMotion()
+    public void PauseVehicleFreezesTheBodyAndRestoresItsMotion()
     {
         GameObject car = Obj("Car");
         Rigidbody body = Add<Rigidbody>(car, new { velocity = new Vector3(0f, 0f, 5f), angularVelocity = Vector3.up });
@@ -347,7 +347,7 @@ public class StageUiTests : GameTest
     }
 
     [Fact]
-    public void J45_SecondsShowAsMinutesAndPaddedSeconds()
+    public void SecondsShowAsMinutesAndPaddedSeconds()
     {
         Assert.Equal("2:05", 125.7f.ToTime());
         Assert.Equal("10:00", 600f.ToTime());

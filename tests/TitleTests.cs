@@ -5,7 +5,7 @@ using Xunit;
 public class TitleTests : GameTest
 {
     [Fact]
-    public void J0_TheStartQuitsAfterTheRefusedEntitlement()
+    public void TheStartQuitsAfterTheRefusedEntitlement()
     {
         TitleScene.Build();
         Engine.RunUntilQuit(5f, false);
@@ -20,7 +20,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void J1_AnyKeyOpensTheMenuAndCancelGoesBackToThePrompt()
+    public void AnyKeyOpensTheMenuAndCancelGoesBackToThePrompt()
     {
         TitleScene s = TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
         Frames(2);
@@ -40,7 +40,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void J1_TheTitleShowsTheAfterTrueEndObjectOnceTheTrueEndIsSaved()
+    public void TheTitleShowsTheAfterTrueEndObjectOnceTheTrueEndIsSaved()
     {
         ObscuredPrefs.SetBool("IsClearTrueEnd_", true);
         TitleScene s = TitleScene.BuildManagersAndMenus(PlatformManager.PlatformType.Oculus);
